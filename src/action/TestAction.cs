@@ -1,0 +1,23 @@
+using SelveZa.log;
+using SelveZa.util;
+using ormDao.action;
+using SelveZa.orm;
+
+namespace SelveZa.action
+{
+    public class TestAction : BaseAction
+    {
+        public override bool IsValidRight(string Method)
+        {
+
+            return false;
+        }
+
+        public int Test()
+        {
+            return 1;
+        }
+
+        
+    }
+}

@@ -1,0 +1,10 @@
+namespace SelveZa.valdevel
+{
+    /// <summary>
+    /// Holds a FunctionHandler delegate reference.
+    /// </summary>
+    public class EvalHandler
+    {
+        public FunctionHandler Handler;
+    }
+}
