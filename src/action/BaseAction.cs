@@ -10,7 +10,6 @@ using SelveZa.log;
 using SelveZa.util;
 using System.IO;
 using SelveZa.valdevel;
-using SelveZa.sqltool;
 using SelveZa.cache;
 using SelveZa.valdevel.orm;
 using SelveZa.session;

@@ -1,17 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ormDao.action;
 using SelveZa.valdevel;
-using SelveZa.valdevel.qiyongmanage;
-using SelveZa.valdevel.view;
 using SelveZa.orm;
 using SelveZa.session;
 using SelveZa.util;
 using Newtonsoft.Json;
 using SelveZa.log;
 using SelveZa.valdevel.right;
-using SelveZa.inc.server;
 using SelveZa.valdevel.orm;
 
 namespace SelveZa.action
@@ -93,8 +89,8 @@ namespace SelveZa.action
 
         private static void SetSession(SelveZa.db.OrmDao ormDao, LoginSys u)
         {
-            string osid = Param.GetStr("OS", null);
-            string os = Param.GetStr("osid", "");
+            string osid = ormDao.action.Param.GetStr("OS", null);
+            string os = ormDao.action.Param.GetStr("osid", "");
             string sessionid = SessionManager.GetGuid(null);
             u.SessionId = sessionid;
             u.LoginId = StringUtil.GetMd5(sessionid + os + u.UserID + DateTime.Now.ToString("yyyyMMddHHmmss.fff"));
@@ -533,8 +529,8 @@ namespace SelveZa.action
                 return ll;
             }catch(Exception ex)
             {
-                Log.WriteLogs(ex);
-                Log.WriteLogs(loginSS, "", MsgLevel.Error);
+                SelveZa.log.Log.WriteLogs(ex);
+                SelveZa.log.Log.WriteLogs(loginSS, "", MsgLevel.Error);
                 return new LoginCilentInfo() { date = DateTime.Now };
             }
         }
@@ -601,7 +597,7 @@ namespace SelveZa.action
                     object webLogin = SessionManager.Get("USERLOGIN");
                     if (webLogin != null)
                     {
-                        Log.write("WEBLOGIN", "WEBLOGIN:-" + webLogin.ToString());
+                        SelveZa.log.Log.write("WEBLOGIN", "WEBLOGIN:-" + webLogin.ToString());
                         string[] parts = webLogin.ToString().Split('_');
                         if (!string.IsNullOrEmpty(parts[0]))
                         {

@@ -3,7 +3,6 @@ using System.Collections;
 using SelveZa.log;
 using System.Resources;
 using SelveZa.valdevel;
-using SelveZa.valdevel.view;
 
 namespace SelveZa.action
 {

@@ -2,11 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Web.Script.Serialization;
-using Common.logic;
 using SelveZa;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
-using Common;
 using Newtonsoft.Json.Serialization;
 using System.Windows.Forms.VisualStyles;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Reflection.Emit;
-using ormDao.action;
 using SelveZa.db;
 using SelveZa.db.util;
 using SelveZa.log;

@@ -1,6 +1,5 @@
 using SelveZa.log;
 using SelveZa.util;
-using ormDao.action;
 using SelveZa.orm;
 
 namespace SelveZa.action

@@ -401,7 +401,7 @@ namespace SelveZa.db
         {
             return ExecuteScalar(SelectStr);
         }
-        public object Es(string SelectStr, object[] param) { return ExecuteScalar(SelectStr, param); }
+        public object Es(string SelectStr, params object[] param) { return ExecuteScalar(SelectStr, param); }
 
         public Object ExecuteScalar(String SelectStr, object[] param)
         {
@@ -511,7 +511,7 @@ namespace SelveZa.db
         }
 
         public int En(string SelectStr) { return ExecuteNonQuery(SelectStr); }
-        public int En(string SelectStr, object[] param) { return ExecuteNonQuery(SelectStr, param); }
+        public int En(string SelectStr, params object[] param) { return ExecuteNonQuery(SelectStr, param); }
 
         public int ExecuteNonQuery(String SelectStr, object[] param)
         {
@@ -690,7 +690,7 @@ namespace SelveZa.db
                     Log.write("DB", CommandMsg);
 
                 }
-                using (IDataReader idr = cmd.ExecuteReader())
+                using (System.Data.IDataReader idr = cmd.ExecuteReader())
                 {
                     dt.Load(idr);
                     idr.Close();
@@ -738,7 +738,7 @@ namespace SelveZa.db
             return find(SelectStr);
         }
 
-        public DataTable Fd(string SelectStr, object[] param)
+        public DataTable Fd(string SelectStr, params object[] param)
         {
             return find(SelectStr, param);
         }
@@ -762,7 +762,7 @@ namespace SelveZa.db
         {
             return find(SelectStr, startRow, maxRow, param);
         }
-        public DataTable find(String SelectStr, object[] param)
+        public DataTable find(String SelectStr, params object[] param)
         {
             SelectStr = format(SelectStr);
             iniExecute();
@@ -775,7 +775,7 @@ namespace SelveZa.db
                 DateTime dt1 = DateTime.Now;
                 setParamsCmd(param, paramnum);
 
-                using (IDataReader idr = cmd.ExecuteReader())
+                using (System.Data.IDataReader idr = cmd.ExecuteReader())
                 {
                     dt.Load(idr);
                     idr.Close();
@@ -845,7 +845,7 @@ namespace SelveZa.db
 
                 }
 
-                using (IDataReader idr = cmd.ExecuteReader())
+                using (System.Data.IDataReader idr = cmd.ExecuteReader())
                 {
                     da.FillDataTable(dt, idr, startRow - 1, maxRow);
                     idr.Close();
@@ -925,7 +925,7 @@ namespace SelveZa.db
                 setParamsCmd(param, paramnum);
 
 
-                using (IDataReader idr = cmd.ExecuteReader())
+                using (System.Data.IDataReader idr = cmd.ExecuteReader())
                 {
                     da.FillDataTable(dt, idr, startRow - 1, maxRow);
                     idr.Close();

@@ -444,7 +444,7 @@ namespace SelveZa.db
                 }
                 else
                 {
-                    int i = dao.Seq(_seq);
+                    long i = dao.Seq(_seq);
                     obj[keys[0]] = i;
                 }
             }
@@ -476,7 +476,7 @@ namespace SelveZa.db
               }
               else
               {
-                  int i = dao.Seq(_seq);
+                  long i = dao.Seq(_seq);
                   obj[keys[0]] = i;
 
               }

@@ -101,7 +101,7 @@ namespace SelveZa.db
             Devart.Data.Oracle.OracleParameter p = new Devart.Data.Oracle.OracleParameter();
             p.ParameterName = paramName;
             // Guids are stored as RAW, since Oracle has no Guid column type.
-            if (paramType == DbType.Guid)
+            if (paramType == System.Data.DbType.Guid)
                 p.OracleDbType = Devart.Data.Oracle.OracleDbType.Raw;
             else
                 p.DbType = paramType;

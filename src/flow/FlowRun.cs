@@ -7,7 +7,6 @@ using SelveZa.orm;
 using SelveZa.db;
 using SelveZa.util;
 using SelveZa.valdevel.orm;
-using SelveZa.valdevel.attr;
 using SelveZa.log;
 using SelveZa.flow;
 using SelveZa.action;

@@ -179,12 +179,12 @@ namespace SelveZa.log
 			if (_msgs == null)
 			{
                 // The log directory is built from the application base path. For example, a base
-                // of "D:\site\bin\" gives "D:\log\_site_bin_\". The path must contain ':',
-                // otherwise dirs[1] throws.
+                // of "D:\site\bin\" gives "D:\log\_site_bin_\"; a path without a drive letter
+                // (Mono on Linux) gives the "log" folder under the application base.
                 string dir = AppDomain.CurrentDomain.BaseDirectory;
                 string[] dirs = dir.Split(':');
-                dir = dirs[1].Replace("\\", "_").Replace("/", "_");
-                _logDirectory = dirs[0]+":\\log\\" + dir;
+                dir = dirs.Length > 1 ? dirs[1].Replace("\\", "_").Replace("/", "_") : dir + "log";
+                _logDirectory = dirs.Length > 1 ? dirs[0] + ":\\log\\" + dir : dir;
                 if (!Directory.Exists(_logDirectory))
                 {
                     Directory.CreateDirectory(_logDirectory);

@@ -1,4 +1,3 @@
-using SelveZa.view;
 using SelveZa.exec;
 
 namespace SelveZa.util

@@ -16,7 +16,6 @@ using SelveZa.util;
 using SelveZa.valdevel.task;
 using SelveZa.action;
 using SelveZa.orm;
-using YtClient;
 
 namespace SelveZa.valdevel
 {

@@ -5,7 +5,6 @@ using System.Linq;
 using SelveZa.db;
 using SelveZa.valdevel.orm;
 using SelveZa.valdevel.right;
-using SelveZa.inc.server;
 using SelveZa.orm;
 using SelveZa.util;
 

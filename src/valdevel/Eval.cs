@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.CodeDom.Compiler;
 using System.Reflection;
 using Microsoft.JScript;
@@ -23,6 +25,23 @@ namespace SelveZa.valdevel
         public static object Run(string code, object[] objs)
         {
                 return ComplierCode(code, objs);
+        }
+        /// <summary>
+        /// Runs a condition such as "{d.Amount}>1000": each {name.param} is read once through
+        /// handler.Handler(name, param) and passed in as that[i], so the compiled method is
+        /// reused for the same text; data is the record.
+        /// </summary>
+        public static object Run(string code, EvalHandler handler, object data)
+        {
+            List<object> vs = new List<object>();
+            code = Regex.Replace(code, @"\{(\w+)(?:\.(\w+))?\}", m =>
+            {
+                vs.Add(handler.Handler(m.Groups[1].Value, m.Groups[2].Success ? m.Groups[2].Value : null));
+                return "that[" + (vs.Count - 1) + "]";
+            }).Trim();
+            if (!code.StartsWith("return ") && !code.Contains("var"))
+                code = "return " + code;
+            return ComplierCode(code, new object[] { vs.ToArray(), data });
         }
         #endregion
         /// <summary>

@@ -52,6 +52,15 @@ namespace SelveZa.valdevel
             
         }
 
+        /// <summary>
+        /// Called by ObjectManager's static constructor. The first call to any member of this
+        /// class runs the static constructor above, so the control catalogue is filled before
+        /// the first mapping is built; later calls do nothing.
+        /// </summary>
+        public static void Init()
+        {
+        }
+
 
        
         /// <summary>

@@ -16,7 +16,7 @@ namespace SelveZa.net.YtHttp
         {
             // With yt_directout=1, a successful call writes only the data instead of the envelope.
             bool directout = "1".Equals(Get("yt_directout"));
-            ActionMsg msg = new ActionMsg();
+            RBaseMsg msg = new RBaseMsg();
             try
             {
                 EveAction exe = new EveAction();

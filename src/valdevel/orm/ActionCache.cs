@@ -1,4 +1,3 @@
-using SelveZa.dbm;
 using SelveZa.util;
 using SelveZa.db;
 using SelveZa.valdevel.right;

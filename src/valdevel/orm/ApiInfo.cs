@@ -1,5 +1,4 @@
 using System;
-using SelveZa.dbm;
 using SelveZa.util;
 using SelveZa.db;
 using SelveZa.valdevel.right;

@@ -4,13 +4,11 @@ using System.Linq;
 using System.Text;
 using SelveZa.cache;
 using SelveZa.valdevel.orm;
-using SelveZa.inc.server;
 using SelveZa.orm;
 using SelveZa.action;
 using SelveZa.db;
 using SelveZa.util;
 using System.Data;
-using SelveZa.dbm;
 using SelveZa.log;
 
 namespace SelveZa.valdevel.right
@@ -37,7 +35,7 @@ namespace SelveZa.valdevel.right
         /// <returns></returns>
         public static IOrgUserRight getOauth()
         {
-            string oathclass = SelveZa.valdevel.orm.SysConfigManage.GetSParamStr(1000);
+            string oathclass = SelveZa.valdevel.SysConfigManage.GetSParamStr(1000);
             if (string.IsNullOrEmpty(oathclass))
             {
                 oathclass = "SelveZa.valdevel.BaseOrgUserRight";

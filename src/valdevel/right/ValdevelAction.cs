@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using SelveZa.action;
 using SelveZa.db;
-using SelveZa.dbm;
 using SelveZa.orm;
 using SelveZa.util;
 

@@ -2,7 +2,6 @@ using SelveZa.orm;
 using SelveZa.db;
 using SelveZa.action;
 using SelveZa.util;
-using SelveZa.dbm;
 using SelveZa.cache;
 
 namespace SelveZa.valdevel.right

@@ -1,7 +1,5 @@
 using System;
 using SelveZa.db;
-using SelveZa.valdevel.flow;
-using SelveZa.valdevel.util;
 using SelveZa.util;
 
 namespace SelveZa.valdevel.task
