@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
-using System.Web;
 using SelveZa.session;
 using SelveZa.util;
 
@@ -49,7 +48,7 @@ namespace SelveZa.action
                         g.DrawString(code[i].ToString(), font, brush, 3 + i * 18, rd.Next(0, 6));
                 }
                 bmp.Save(ms, ImageFormat.Jpeg);
-                YFileLocal.WebOutImg(HttpContext.Current, ms.ToArray());
+                OutImage(ms.ToArray());
             }
         }
     }

@@ -124,6 +124,7 @@ namespace SelveZa.action
                         }
                         catch (Exception ex)
                         {
+                            TxDaoList = bs.getOrmDaos();
                             Log.WriteLogs(ex);
                             if (ex.InnerException != null)
                             {

@@ -17,7 +17,7 @@ namespace SelveZa.Tests
         public int Qty { get; set; }
     }
 
-    public class DataTests
+    public class DataTests : HostTest
     {
         [Fact]
         public void Dao_RunsParameterisedSqlOnMariaDb()

@@ -49,6 +49,13 @@ namespace SelveZa.net.YtHttp
                     msg.msg = "";
                 }
                 BaseAction action = exe.getAction();
+                // The action wrote its own output (an image, or a reply passed on as it is).
+                if (action.Param.ContainsKey("Yt_No_Out")) return;
+                if (action.Param.ContainsKey("yt_outhtml"))
+                {
+                    Write(result + "");
+                    return;
+                }
                 if (action.Param.ContainsKey("Page_DataCount"))
                 {
                     // The action can report a total row count for paging through this parameter.

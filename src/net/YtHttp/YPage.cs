@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using SelveZa.util;
 
 namespace SelveZa.net.YtHttp
 {
@@ -30,7 +29,7 @@ namespace SelveZa.net.YtHttp
         }
 
         /// <summary>
-        /// 全部查询串与表单参数（同名时表单优先），另加 CurrIP（客户端IP）
+        /// 全部查询串与表单参数（同名时表单优先）
         /// </summary>
         public Dictionary<string, object> GetAllParam()
         {
@@ -39,7 +38,6 @@ namespace SelveZa.net.YtHttp
                 if (k != null) ps[k] = Request.QueryString[k];
             foreach (string k in Request.Form.AllKeys)
                 if (k != null) ps[k] = Request.Form[k];
-            ps["CurrIP"] = StringUtil.GetIPAddress();
             return ps;
         }
 
