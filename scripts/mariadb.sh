@@ -8,6 +8,8 @@ PORT="${SELVEZA_DB_PORT:-3317}"
 SOCK="$DIR/mysqld.sock"
 case "$1" in
   start)
+    # A project-local server already answering on the port (another checkout's) is used as it is.
+    mariadb-admin --no-defaults -h127.0.0.1 -P"$PORT" -uselveza -pselveza ping > /dev/null 2>&1 && exit 0
     mkdir -p "$DIR"
     if [ ! -d "$DIR/data/mysql" ]; then
       mariadb-install-db --no-defaults --user=root --datadir="$DIR/data" --auth-root-authentication-method=normal > "$DIR/install.log" 2>&1

@@ -48,7 +48,7 @@ namespace SelveZa.Tests
     public class WebFixture
     {
         public static readonly string Root = FindRoot();
-        public const string Url = "http://127.0.0.1:8090/ytbase/system/default.aspx";
+        public static readonly string Url = "http://127.0.0.1:" + (Environment.GetEnvironmentVariable("SELVEZA_PORT") ?? "8090") + "/ytbase/system/default.aspx";
 
         public WebFixture()
         {
