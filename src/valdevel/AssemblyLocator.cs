@@ -286,7 +286,7 @@ namespace SelveZa.valdevel
                 {
                     using (OrmDao Orm = new OrmDao("VISDB"))
                     {
-                        ValdevelClass dc = Orm.Get<ValdevelClass>(typename.Substring(4));
+                        ValdevelClass dc = Orm.Get<ValdevelClass>(typename.Substring(9));
                         if (dc == null)
                         {
                             Types[typename] = null;
@@ -374,7 +374,7 @@ namespace SelveZa.valdevel
                         sb.AppendLine("[OField(Name = \"创建机构ID\",DefValue = \"{OrgCode}\",ReadOnlay=true)]");
                         sb.AppendLine("public int valdevel_c_orgcode;");
                         sb.AppendLine("[OField(Name = \"创建机构\",DefValue = \"{OrgName}\",ReadOnlay=true,Length=500)]");
-                        sb.AppendLine("public int valdevel_c_orgname;");
+                        sb.AppendLine("public string valdevel_c_orgname;");
                         sb.AppendLine("[OField(Name = \"所属平台\",DefValue = \"{Sid}\",ReadOnlay=true)]");
                         sb.AppendLine("public int valdevel_c_sid;");
                         sb.AppendLine("[OField(Name = \"创建时间\",DefValue = \"{Now}\",ReadOnlay=true)]");
@@ -410,6 +410,7 @@ namespace SelveZa.valdevel
                 throw new Exception("不能移除内部类");
             if (Types.ContainsKey(typeName))
             {
+                if (Types[typeName] != null) ObjectManager._typeMemberMappings.Remove(Types[typeName].FullName);
                 Types.Remove(typeName);
                 ObjectManager._typeMemberMappings.Remove(typeName);
             }

@@ -148,7 +148,7 @@ namespace SelveZa.valdevel
             {
                 str = "return " + str;
             }
-            if (str.EndsWith(";"))
+            if (!str.EndsWith(";"))
                 str += ";";
             object obj = SelveZa.valdevel.Eval.Run(str, new object[] { orm, data });
             if (obj != null)

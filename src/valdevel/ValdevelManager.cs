@@ -192,10 +192,9 @@ namespace SelveZa.valdevel
                     sb.Length = sb.Length - 1;
                     sb.Append("}");
                 }
-
+                // An empty array yields only " name=".
+                return sb.ToString();
             }
-            // For a string[] the array's ToString() is also appended after the braces, and an
-            // empty array yields only " name=" plus that text.
             return sb.ToString() + ob.ToString();
         }
         private static void Msg(string m)

@@ -47,7 +47,7 @@ namespace Microsoft.JScript
                 m.Groups[2].Value.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(p => "dynamic " + p.Trim())) + ")");
             // new Error(msg)  ->  new Exception(msg)
             js = Regex.Replace(js, @"\bnew\s+Error\s*\(", "new Exception(");
-            // JScript ends a statement at a line break before '}' (Eval leaves the expression's ';' off).
+            // JScript ends a statement at a line break before '}' (an expression may leave its ';' off).
             js = Regex.Replace(js, @"([^\s;{}])([^\S\r\n]*\r?\n\s*\})", "$1;$2");
             return js;
         }
