@@ -81,6 +81,7 @@ namespace SelveZa.action
             this.Out();
 
             LoginSys u = o.Login(ormDao,username, password, othercode);
+            u.LoginLevel = LoginLevel.Pwd;
 
             SetSession(ormDao, u);
 
@@ -100,8 +101,6 @@ namespace SelveZa.action
                 throw new Exception("登录错误");
 
             string cilentid = setLoginCkInfo(u.UserID);
-
-            u.LoginLevel = LoginLevel.Pwd;
 
             var ll = new LoginLog();
 
@@ -413,7 +412,7 @@ namespace SelveZa.action
             var ss = ormDao.Get<LoginSession>("*", "SessionId=?", loginid);
             if (ss == null) throw new Exception("无效会话Id");
             string os = Param.GetStr("osid","");
-            if (string.IsNullOrEmpty(os))os = StringUtil.GetMd5(""+Param["CurrIP"]);
+            if (string.IsNullOrEmpty(os))os = StringUtil.GetMd5(""+StringUtil.GetIPAddress());
             if (!os.Equals(ss.Osid)) {
                 throw new Exception("无效osid");
             }
@@ -501,6 +500,7 @@ namespace SelveZa.action
                         }
                     }
                     ll.sessionid = SessionManager.GetGuid("");
+                    ll.userid = userid;
                 }
                 ll.isnewlogin = true;
                 saveByCilentInfo(ll);
