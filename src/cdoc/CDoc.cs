@@ -40,9 +40,8 @@ namespace SelveZa.cdoc
                                 lines.Add(str);
                             }
                             else {
-                                isNt = false;
-                                // Only a later line can close the comment, so a comment that opens
-                                // and closes on one line hides every line after it.
+                                // A comment closed on the same line hides nothing after it.
+                                isNt = str.IndexOf("-->", ntIndex) > 0;
                                 if (ntIndex > 0)
                                 {
                                     lines.Add(str.Substring(0, ntIndex));

@@ -157,6 +157,7 @@ namespace SelveZa.db
         {
             if (tx != null)
                 tx.Commit();
+            tx = null;
         }
         public void Rollback()
         {
@@ -164,6 +165,7 @@ namespace SelveZa.db
             {
                 tx.Rollback();
             }
+            tx = null;
         }
 
         #endregion
@@ -831,6 +833,7 @@ namespace SelveZa.db
         /// <param name="maxRow">结束行</param>
         public DataTable find(String SelectStr, int startRow, int maxRow)
         {
+            SelectStr = format(SelectStr);
             iniExecute();
             cmd.CommandText = db.sqlAdjust(SelectStr);
             DataTable dt = new DataTable("row");
@@ -847,7 +850,7 @@ namespace SelveZa.db
 
                 using (System.Data.IDataReader idr = cmd.ExecuteReader())
                 {
-                    da.FillDataTable(dt, idr, startRow - 1, maxRow);
+                    da.FillDataTable(dt, idr, startRow - 1, maxRow - startRow + 1);
                     idr.Close();
                 }
 
@@ -927,7 +930,7 @@ namespace SelveZa.db
 
                 using (System.Data.IDataReader idr = cmd.ExecuteReader())
                 {
-                    da.FillDataTable(dt, idr, startRow - 1, maxRow);
+                    da.FillDataTable(dt, idr, startRow - 1, maxRow - startRow + 1);
                     idr.Close();
                 }
 

@@ -158,7 +158,7 @@ namespace SelveZa.db
             string left = sql.Substring(0, rowStart).Trim();
             string right = sql.Substring(rowStart + 7).Trim();
             left = left.Substring(0, left.LastIndexOf(' '));
-            right = right.Substring(1).Trim();
+            right = right.TrimStart('<', '=').Trim();
             string count = "";
             if (right.IndexOf(' ') > 0)
             {
@@ -179,7 +179,8 @@ namespace SelveZa.db
             {
                 if (i != z)
                 {
-                    sb.Append(ss[i]+"?P"+i);
+                    // "?NAME" (getTpf() + name, as Insert/Update build) is a named parameter and stays
+                    sb.Append(ss[i] + (ss[i + 1].Length > 0 && (char.IsLetter(ss[i + 1][0]) || ss[i + 1][0] == '_') ? "?" : "?P" + i));
                 }
                 else
                 {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Linq;
 using System.Text;
 using SelveZa.action;
 using SelveZa.valdevel;
@@ -466,7 +467,8 @@ namespace SelveZa.db
                 if (!string.IsNullOrEmpty(m.OtherCols))
                 {
                     from += " a" + m.OtherWhere;
-                    cols = (cols == "*" ? "a.*" : cols) + "," + m.OtherCols;
+                    // 建表时 Link 列也建在本表（DbTypeUtil），a.* 会带出同名空列，故只取本表存储的列
+                    cols = (cols == "*" ? string.Join(",", m.Where(c => IsCol(m, c)).Select(c => "a." + c.MappingName)) : cols) + "," + m.OtherCols;
                 }
                 sql = "select " + cols + " from " + from + (w.Length > 0 ? " where " + w : "");
             }

@@ -103,7 +103,8 @@ namespace SelveZa.json
                     object objcol = dr[col];
                     jsonString.Append("\"" + col + "\":");
                     // Null and DBNull become an empty string, not null. Dates use yyyy-MM-dd
-                    // HH:mm:ss, and other non-string values are written unquoted via ToString.
+                    // HH:mm:ss, and other non-string values are written unquoted (booleans as true/false,
+                    // the rest via ToString).
                     if (objcol != null && !System.Convert.IsDBNull(objcol))
                     {
                         string Type = objcol.GetType().Name;
@@ -117,7 +118,7 @@ namespace SelveZa.json
                         }
                         else
                         {
-                            jsonString.Append(objcol.ToString());
+                            jsonString.Append(objcol is bool ? toJson(objcol) : objcol.ToString());
                         }
                     }
                     else

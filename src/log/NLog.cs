@@ -183,7 +183,7 @@ namespace SelveZa.log
                 // (Mono on Linux) gives the "log" folder under the application base.
                 string dir = AppDomain.CurrentDomain.BaseDirectory;
                 string[] dirs = dir.Split(':');
-                dir = dirs.Length > 1 ? dirs[1].Replace("\\", "_").Replace("/", "_") : dir + "log";
+                dir = dirs.Length > 1 ? dirs[1].Replace("\\", "_").Replace("/", "_") : Path.Combine(dir, "log");
                 _logDirectory = dirs.Length > 1 ? dirs[0] + ":\\log\\" + dir : dir;
                 if (!Directory.Exists(_logDirectory))
                 {

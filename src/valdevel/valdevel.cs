@@ -30,7 +30,7 @@ namespace SelveZa.valdevel
                             value = getOrgcode(orm);
                             YReflectionUtils.SetMemberValue(map.Member, obj, BaseType.GetObject(map.ValueType, value));
                         }
-                        else if (def.Equals("{sid}"))
+                        else if (def.ToLower().Equals("{sid}"))
                         {
                             value = SysConfigManage.CurrSid;
                             YReflectionUtils.SetMemberValue(map.Member, obj, BaseType.GetObject(map.ValueType, value));
@@ -403,9 +403,9 @@ namespace SelveZa.valdevel
                         if (String.IsNullOrEmpty(_p)) return 0;
                         return int.Parse(_p);
                     }
-                    else if (orm.action.Param.ContainsKey("Orgcode"))
+                    else if (orm.action.Param.ContainsKey("OrgCode"))
                     {
-                        Object sidno = orm.getDao().Es("select sid from $base.department where orgcode=?", orm.action.Param["Orgcode"]);
+                        Object sidno = orm.getDao().Es("select sid from $base.department where orgcode=?", orm.action.Param["OrgCode"]);
                         if (sidno != null)
                             return int.Parse(sidno.ToString());
                     }
@@ -735,7 +735,7 @@ namespace SelveZa.valdevel
                         sql.Append(" from ");
                         if (!String.IsNullOrEmpty(cdcfg.Tag))
                         {
-                            sql.Append(cdcfg.Tag + ".");
+                            sql.Append(cdcfg.Tag);
                         }
                         sql.Append(mcoll.TableName);
                         if (!String.IsNullOrEmpty(cdcfg.ChangeWhere))
@@ -1090,13 +1090,14 @@ namespace SelveZa.valdevel
                         pk.Append("\"" + map.MappingName + "\" INTEGER PRIMARY KEY AUTOINCREMENT,");
                     }else if(map.Att.IsKey)
                     {
-                        pk.Append("\"" + map.MappingName + "\" TEXT PRIMARY KEY,");
+                        pk.Append("\"" + map.MappingName + (mapp.Keys.Length > 1 ? "\" TEXT," : "\" TEXT PRIMARY KEY,"));
                     }else{
                         pk.Append("\"").Append(map.MappingName);
                         pk.Append("\",");
                     }
 
                 }
+                if (mapp.Keys.Length > 1) pk.Append("PRIMARY KEY (\"" + string.Join("\",\"", mapp.Keys) + "\"),");
                 pk.Length -= 1;
                 pk.Append(" )");
                 dao.En(pk.ToString());
