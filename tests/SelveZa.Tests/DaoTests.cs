@@ -69,7 +69,6 @@ namespace SelveZa.Tests
                 Assert.Equal(id + 1, dao.addParam("name", "b").InsertId("T_DAO4_A", "id"));
                 using (Dao vis = new Dao("VISDB"))
                 {
-                    vis.En("create table if not exists SYS_SEQ (CODE varchar(50), ORGCODE varchar(50), nextvalue bigint, getdate datetime, step int, primary key (CODE, ORGCODE))");
                     vis.En("delete from SYS_SEQ where code=?", "T_DAO4");
                 }
                 Assert.Equal(1L, dao.SeqSys("T_DAO4", "7", 0, null));
