@@ -27,6 +27,8 @@ namespace SelveZa.db
         public String className;
         public static Boolean isOutSql = false;
         private IDbConnection conn;
+        // set by Dispose: a disposed SQLiteConnection cannot be opened again (even its State throws), so Open takes a new one
+        private bool connDisposed;
         private IList<IDataParameter> pas;
         private IDbCommand cmd;
         private string _appkey;
@@ -172,9 +174,10 @@ namespace SelveZa.db
 
         public void Open()
         {
-            if (conn == null)
+            if (conn == null || connDisposed)
             {
                 conn = db.getConn(connStr);
+                connDisposed = false;
             }
             if (this.db.IsPool())
             {
@@ -250,6 +253,7 @@ namespace SelveZa.db
                     try
                     {
                         conn.Dispose();
+                        connDisposed = true;
                     }
                     catch (Exception ex)
                     {

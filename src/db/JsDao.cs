@@ -145,10 +145,10 @@ namespace SelveZa.db
           {
             querycloumn = "*";
           }
-          sb.Append(querycloumn + " ");
+          sb.Append(querycloumn + " from ");
           if (_link.Count == 0)
           {
-            sb.Append(" from " + table + " ");
+            sb.Append(table + " ");
           }
           else
           {
@@ -412,6 +412,7 @@ namespace SelveZa.db
           param[i] = obj[f.Name];
           i++;
         }
+        sb.Length = sb.Length - 4;
         int d = -1;
         if (string.IsNullOrEmpty(delBz))
         {

@@ -934,12 +934,12 @@ namespace SelveZa.db
 
         public IDbConnection getConn(string connect)
         {
-            // A value with no ':' and no DataDirectory is taken as a path relative to the
-            // application base directory. For example, "db\\a.db" becomes BaseDirectory +
-            // "db\\a.db".
+            // A value with no ':' and no DataDirectory is a file path: a relative one is taken
+            // under the application base directory ("db\\a.db" becomes BaseDirectory +
+            // "db\\a.db"), an absolute one (no drive letter, e.g. "/data/a.db") as it is.
             if (connect.IndexOf(":") < 0&&!connect.Contains("DataDirectory"))
             {
-                string dbPath = AppDomain.CurrentDomain.BaseDirectory + connect;
+                string dbPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, connect);
           
                 // The existence check and creation run once per path per process. After that, the
                 // path is trusted to exist.

@@ -515,7 +515,7 @@ namespace SelveZa.db
             StringBuilder ww = new StringBuilder();
             foreach (String a in pas.Keys)
             {
-                ww.Append(" " + a + "=@" + a);
+                ww.Append(" " + a + "=" + dao.Db.getTpf() + a);
                 ww.Append(" " + w);
             }
             ww.Length = ww.Length - w.Length;

@@ -466,7 +466,7 @@ namespace SelveZa.orm
 
         public IList<T> Find(string w,object[] param)
         {
-            DataTable dt = find(w,param);
+            DataTable dt = find(w, -1, 0, param);
             return getObj(dt);
         }
         public IList<T> Find()

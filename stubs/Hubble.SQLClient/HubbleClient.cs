@@ -14,14 +14,17 @@ namespace Hubble.SQLClient
     /// </summary>
     public sealed class HubbleAsyncConnection : IDisposable
     {
-        /// <summary>The connection string is not kept: nothing here can connect with it.</summary>
+        private readonly string connectionString;
+
+        /// <summary>The connection string is kept only to name it when the connection fails.</summary>
         public HubbleAsyncConnection(string connectionString)
         {
+            this.connectionString = connectionString;
         }
 
         internal Exception CannotOpen()
         {
-            return new InvalidOperationException("Hubble.SQLClient stand-in: no Hubble server is available on this machine");
+            return new InvalidOperationException("Hubble.SQLClient stand-in: no Hubble server is available on this machine (" + connectionString + ")");
         }
 
         /// <summary>Never opened, so there is nothing to release.</summary>
