@@ -23,7 +23,7 @@ namespace SelveZa.valdevel.orm
 
         [OField(Name = "添加时间")]
         public DateTime AddDate { get; set; }
-        [OField(Name = "过期时间")]
+        [OField(Name = "过期时间", IType = FiledInputType.DateTime)]
         public DateTime GqDate { get; set; }
 
     }
