@@ -44,7 +44,7 @@ namespace SelveZa.action
                 tvalue = tvalue.Substring(1);
                 jurl = jurl.Replace("{" + tvalue + "}", SelveZa.util.StringUtil.AppStr(tvalue));
             }
-            if (!jurl.StartsWith("http:"))
+            if (!jurl.StartsWith("http:") && !jurl.StartsWith("https:"))
             {
                 jurl = "http://203.0.113.10:84/" + jurl;
             }

@@ -58,9 +58,7 @@ private bool isRun = true;
                 HttpWebResponse res = (HttpWebResponse)(req.GetResponse());
                 Stream responseStream = res.GetResponseStream();
                 long totalBytes = res.ContentLength;
-                // OpenOrCreate does not truncate, so an older, longer file keeps its trailing
-                // bytes.
-                Stream stream = new FileStream(filePath, FileMode.OpenOrCreate);
+                Stream stream = new FileStream(filePath, FileMode.Create);
                 byte[] bArr = new byte[5 * 1024];
                 int size = responseStream.Read(bArr, 0, (int)bArr.Length);
                 long downLoadSize = size;

@@ -69,7 +69,7 @@ namespace SelveZa.net
                 // upload.
                 boundary = "----------" + DateTime.Now.Ticks.ToString("x");
                 // The closing delimiter written after the file bytes.
-                endbytes = System.Text.Encoding.ASCII.GetBytes("\r\n--" + boundary + "\r\n");
+                endbytes = System.Text.Encoding.ASCII.GetBytes("\r\n--" + boundary + "--\r\n");
 
                 //请求头部信息
                 StringBuilder strBuf = new StringBuilder();

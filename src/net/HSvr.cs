@@ -82,7 +82,7 @@ namespace SelveZa.net
             // Set first so both following requests carry the session id.
             SessionId = sys.SessionId;
 
-            HSvr svrm = new HSvr("com.selveza.action.SysAction.getUserRight", "VISDB");
+            HSvr svrm = new HSvr("SelveZa.action.SysAction.getUserRight", "VISDB");
             List<VRight> rs = svrm.post<List<VRight>>();
             if (rs != null) {
 				foreach (VRight r in rs)
@@ -94,7 +94,7 @@ namespace SelveZa.net
 
 
 
-            svrm = new HSvr("com.selveza.action.SysAction.getOParamByOrgCode", "VISDB");
+            svrm = new HSvr("SelveZa.action.SysAction.getOParamByOrgCode", "VISDB");
             string oorgcode = "";
             // The parent organisation code wins when present; otherwise the user's own
             // organisation is used.

@@ -48,4 +48,15 @@ namespace SelveZa.session
             return ss == null ? s : ss.SessionID;
         }
     }
+
+    /// <summary>
+    /// 会话ID：请求带 Yt_SessionId（HSvr.setSessionid）时取它，否则取 Cookie（web.config sessionIDManagerType）
+    /// </summary>
+    public class YtSessionIDManager : SessionIDManager, ISessionIDManager
+    {
+        string ISessionIDManager.GetSessionID(HttpContext context)
+        {
+            return context.Request["Yt_SessionId"] ?? base.GetSessionID(context);
+        }
+    }
 }

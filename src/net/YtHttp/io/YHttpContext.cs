@@ -288,7 +288,7 @@ namespace SelveZa.net.YtHttp.io
                         }
                     }
                     hReq.KeepAlive = package.KeepAlive;
-                    hReq.AllowAutoRedirect = hReq.AllowAutoRedirect;
+                    hReq.AllowAutoRedirect = package.AllowAutoRedirect;
                     // The container is created once and stored on the package. Later Sends with
                     // the same package reuse it and share cookies. With isSaveCookie false and no
                     // container, no cookies are kept.
@@ -336,7 +336,7 @@ namespace SelveZa.net.YtHttp.io
                     else
                         hReq.UserAgent = "Mozilla/5.0 (Windows NT 6.3; WOW64; Trident/7.0; MALCJS; rv:11.0) like Gecko";
                     hReq.KeepAlive = package.KeepAlive;
-                    hReq.AllowAutoRedirect = hReq.AllowAutoRedirect;
+                    hReq.AllowAutoRedirect = package.AllowAutoRedirect;
                     if (package.cookies == null && package.isSaveCookie)
                     {
                         hReq.CookieContainer = new CookieContainer();
