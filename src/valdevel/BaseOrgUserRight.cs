@@ -14,20 +14,20 @@ namespace SelveZa.valdevel
     {
         public List<VRole> getCurrOrgRole(LoginSys User)
         {
-            string sql = "b.UOCode=? and b.EType=?)";
+            string sql = "UOCode=? and EType=?";
             using (OrmDao Dao = new OrmDao("VISDB"))
             {
-                return Dao.Fd<VRole>("UOCode", sql, User.OrgCode, 1);
+                return Dao.Fd<VRole>("Rid", sql, User.OrgCode, 1);
             }
 
         }
 
         public List<VRole> getCurrUserRole(LoginSys User)
         {
-            string sql = "b.UOCode=? and b.EType=?)";
+            string sql = "UOCode=? and EType=?";
             using (OrmDao Dao = new OrmDao("VISDB"))
             {
-                return Dao.Fd<VRole>("UOCode", sql, User.UserID, 2);
+                return Dao.Fd<VRole>("Rid", sql, User.UserID, 2);
             }
         }
 

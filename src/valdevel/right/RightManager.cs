@@ -163,7 +163,7 @@ namespace SelveZa.valdevel.right
             //判断当前方法是不是当前机构可用的方法
             foreach (var r in co)
             {
-                if (r.UOCode.Equals(rcode))
+                if (r.Rid.Equals(rcode))
                 {
                     return true;
                 }
@@ -171,7 +171,7 @@ namespace SelveZa.valdevel.right
             //判断当前方法是不是当前用户可用的方法
             foreach (var r in uc)
             {
-                if (r.UOCode.Equals(rcode))
+                if (r.Rid.Equals(rcode))
                 {
                     return true;
                 }
@@ -255,7 +255,7 @@ namespace SelveZa.valdevel.right
             if (crs == null)
             {
                 crs = orgoauth.getAllRight(SysConfigManage.CurrSid);
-                SelveZa.cache.CacheManage.Add("sysAllRight", crs, cacheMitu);
+                SelveZa.cache.CacheManage.Add("sysAllRight", crs, cachectype, cacheMitu, null);
             }
             //取得用户拥有的方法
             List<SelveZa.valdevel.right.VRight> uc = getUserRight(orgoauth, User);
@@ -264,7 +264,7 @@ namespace SelveZa.valdevel.right
             {
                 throw new Exception("没有可用的系统权限信息");
             }
-            if (crs == null)
+            if (uc == null)
             {
                 throw new Exception("没有可用的用户权限信息");
             }

@@ -27,5 +27,7 @@ namespace SelveZa.valdevel.right
     public class VRole
     {
         public string UOCode { get; set; }
+
+        public string Rid { get; set; }
     }
 }
