@@ -24,7 +24,7 @@ namespace SelveZa.Tests
         public LoginSys Com() { return LoginAction.LoginByComOtherApi(ormDao, "i5com", "ou1", "xn", "oo1", "on", "ac", "an"); }
     }
 
-    /// <summary>A browser on host i5.login (platform sid 905): its cookies and ASP.NET session carry over between requests.</summary>
+    /// <summary>A browser on host Host (i5.login, platform sid 905, unless set): its cookies and ASP.NET session carry over between requests.</summary>
     public class Browser
     {
         class Req : SimpleWorkerRequest
