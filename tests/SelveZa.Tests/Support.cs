@@ -8,6 +8,10 @@ using System.Net;
 using SelveZa.action;
 using Xunit;
 
+// One test at a time: the tests share the program's static caches, and Mono can fail loading the
+// MySQL driver on two threads at once.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace SelveZa.Tests
 {
     /// <summary>
