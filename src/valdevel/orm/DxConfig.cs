@@ -22,7 +22,7 @@ namespace SelveZa.valdevel.orm
         /// <summary>
         /// 发送时间
         /// </summary>
-        [OField(Name = "发送时间")]
+        [OField(Name = "发送时间", IType = FiledInputType.DateTime)]
         public DateTime sendDate { get; set; }
         /// <summary>
         /// 发送IP
