@@ -14,6 +14,8 @@ if [ "$1" = "stop" ]; then
   exit 0
 fi
 dotnet build "$ROOT/SelveZa.csproj" -nologo -v:q -o "$ROOT/web/bin"
+# web.config reads this file too: TestUrl is the address this start serves on.
+echo "<appSettings><add key=\"TestUrl\" value=\"http://127.0.0.1:$PORT\" /></appSettings>" > "$RUN/appSettings.config"
 bash "$ROOT/scripts/mariadb.sh" start
 cat > "$RUN/nginx.conf" <<CONF
 pid $RUN/nginx.pid;

@@ -73,7 +73,7 @@ namespace SelveZa.action
                 List<SysEventHandler> list = new List<SysEventHandler>();
                 foreach (SysEventHandler seh in events)
                 {
-                    if (seh.IsRun) list.Add(seh);
+                    if (seh.IsRun && seh.Type == EventType.DelayedOnce) list.Add(seh);
                 }
                 foreach (SysEventHandler seh in list) events.Remove(seh);
             }

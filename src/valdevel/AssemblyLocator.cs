@@ -148,6 +148,7 @@ namespace SelveZa.valdevel
                 var uri = new UriBuilder(codeBase);
                 string path = Uri.UnescapeDataString(uri.Path);
                 AppStartPath = Path.GetDirectoryName(path);
+                cd.AssemblyResolve += MyResolveEventHandler;
                 Log.WriteLogs("初始化类开始", "RR");
                 Types = new SafeDictionary<string, Type>();
                 Ress = new SafeDictionary<string, object>();

@@ -22,7 +22,7 @@ namespace SelveZa.valdevel.task
 
         /// <summary>
         /// 1 every RunTime minutes, 2 daily at "HH:mm", 3 monthly at "dd HH:mm", 4 once at
-        /// "yyyy-MM-dd HH:mm", 5 once after RunTime minutes (TaskManager.getNextTask).
+        /// "yyyy-MM-dd HH:mm", 5 RunTime minutes after each run (TaskManager.getNextTask).
         /// </summary>
         [OField(Name = "运行方式", IType = FiledInputType.SelectComBox, IsNull = false
             , ItemStr = "1,按周期运行;2,每天运行;3,每月运行;4,只运行一次;5,延迟运行")]

@@ -198,6 +198,7 @@ namespace SelveZa.valdevel.task
 
                 this.logque = new YQueue<TaskInfoLog>();
                 this.LogDao = new OrmDao("VISDB");
+                ObjectManager.GetMemberMappings(typeof(TaskInfo)); // creates the table the poll's subquery reads
                 this.logque.OnRun += Logque_OnRun;
                 this.logque.SleepTime = 100;
                 this.logque.Start();
@@ -347,8 +348,7 @@ namespace SelveZa.valdevel.task
                                 Dao.Update(ta);
                                 // Only a successful run schedules the next one; a failed run, or a
                                 // type 4 task, adds no further run.
-                                var rt1 = getNextTask(ta.Task);
-                                Dao.Add(rt1);
+                                if (ta.Task.RunType != 4) Dao.Add(getNextTask(ta.Task));
                             }
                         }
                         catch (Exception e)
