@@ -78,7 +78,7 @@ namespace SelveZa.util
         /// <returns></returns>
         public static string GetRfU(string s)
         {
-            for (int i = 0; i < xyz.Length; i++)
+            for (int i = xyz.Length - 1; i >= 0; i--)
             {
                 s = s.Replace(xyzrs[i], xyz[i]);
             }

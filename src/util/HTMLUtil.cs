@@ -21,10 +21,8 @@ namespace SelveZa.util
             // inserted unescaped into the image path.
             string tpl = "<a href='javascript:void(0);'><img border=0 class='temp_img ' style='width:100%;height:auto;' iindex='{0}' csize='{1}' src=\"/zwimage/" + orgcode + ".png\"></a>";
             sb.Append("<table width=\"100%\" boder=0 cellspacing=0 cellpadding=0 style='margin-right:0px;margin-left:0px;'><tbody>");
-            // Layout 1 passes only the index, so "{1}" has no argument and string.Format throws
-            // FormatException for this type.
             if (type == 1) {
-                sb.Append("<tr><td align='center' align='middle' >" + string.Format(tpl, 0) + "</td></tr>");
+                sb.Append("<tr><td align='center' align='middle' >" + string.Format(tpl, 0, "400X200") + "</td></tr>");
             } else if (type == 2) {
                 // Layout 2 has a large cell on the left spanning two rows and two half-height
                 // cells on the right; the sizes follow that shape.

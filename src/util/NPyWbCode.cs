@@ -32,11 +32,9 @@ namespace SelveZa.util
             StringBuilder sb = new StringBuilder();
             foreach (char c in strName)
             {
-                // The length is checked before the next character is appended, so a positive l
-                // stops the loop only once the built code is already longer than l.
-                if (l > 0 && sb.Length > l)
+                if (l > 0 && sb.Length >= l)
                 {
-                    return sb.ToString();
+                    return sb.ToString(0, l);
                 }
                 // Only ASCII letters and digits pass through; full-width letters and other symbols
                 // go to the dictionary lookup.
@@ -61,7 +59,7 @@ namespace SelveZa.util
                     }
                 }
             }
-            return sb.ToString();
+            return l > 0 && sb.Length > l ? sb.ToString(0, l) : sb.ToString();
         }
 
         /// <summary>

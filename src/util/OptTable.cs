@@ -14,7 +14,7 @@ namespace SelveZa.util
         public OptTable()
         {
             // Only the default connection is set; table, key and delete flag stay null.
-            this.dbconn = "DbDefualt";
+            this.dbconn = "DbDefault";
         }
         public OptTable(String dbconn, String table, String key)
         {

@@ -194,7 +194,7 @@ namespace SelveZa.util
         /// </summary>
         public static int Random(int strat, int end,int[]p)
         {
-            if (p.Length > end - strat - 1)
+            if (p.Length > end - strat)
                 return -1;
 
             while (true)

@@ -241,13 +241,11 @@ namespace SelveZa.util
 
         public static string creatDirectorys(string mydir)
         {
-            string maxuri = mydir;
-            // Splits on '/' but joins the parts with "\\" onto the full input, so "a/b" creates
-            // "a/b\a" and then "a/b\a\b".
+            string maxuri = "";
             string[] mydirs = mydir.Split('/');//此处的字符与Directory.Separator一样
             for (int i = 0; i < mydirs.Length; i++)
             {
-                maxuri = creatDirectory(maxuri + "\\" + mydirs[i]);
+                maxuri = creatDirectory(maxuri + mydirs[i] + "\\");
             }
             return maxuri;
         }
@@ -328,10 +326,7 @@ namespace SelveZa.util
                 context.Response.ContentType = "application/octet-stream ";//自动识别文件类型。如果是图片也可以直接打开
             }
 
-            // Overwrites whatever the branch above chose, so every response is sent as
-            // octet-stream.
-            context.Response.ContentType = "application/octet-stream ";//自动识别文件类型。如果是图片也可以直接打开
-            context.Response.AddHeader("Content-Disposition ", "attachment;FileName= " + HttpUtility.UrlEncode(TitleName, System.Text.Encoding.UTF8));
+            context.Response.AddHeader("Content-Disposition", "attachment;FileName= " + HttpUtility.UrlEncode(TitleName, System.Text.Encoding.UTF8));
 
             FileInfo file = new FileInfo(fpath);
             if (file.Exists)
@@ -389,7 +384,7 @@ namespace SelveZa.util
             else
             {
                 context.Response.ContentType = "application/octet-stream ";//自动识别文件类型。如果是图片也可以直接打开
-                context.Response.AddHeader("Content-Disposition ", "attachment;FileName=ACC");
+                context.Response.AddHeader("Content-Disposition", "attachment;FileName=ACC");
                 // Content-Length is set only in the download branch; images go out without it.
                 context.Response.AddHeader("Content-Length", "" + infos.Length);
             }
@@ -565,9 +560,7 @@ namespace SelveZa.util
             //删除缩略图;
             if (_filepath.LastIndexOf("/") >= 0)
             {
-                // The thumbnail name is built by inserting "mall_" right after the folder part
-                // with no slash, e.g. "/up/a.jpg" becomes "/upmall_a.jpg".
-                string tpath = _filepath.Substring(0, _filepath.LastIndexOf("/")) + "mall_" + _filepath.Substring(_filepath.LastIndexOf("/") + 1);
+                string tpath = _filepath.Substring(0, _filepath.LastIndexOf("/") + 1) + "mall_" + _filepath.Substring(_filepath.LastIndexOf("/") + 1);
                 string tfilepath = WebTool.GetMapPath(tpath);
                 if (File.Exists(tfilepath))
                 {
