@@ -19,7 +19,7 @@ namespace SelveZa.util
         {
             // The coordinates are joined in the current culture's number format; a culture that
             // uses a comma as the decimal mark would corrupt the query.
-            string url = "http://api.map.baidu.com/ag/coord/convert?from=0&to=4&x=" + x + "&y=" + y + "";
+            string url = (StringUtil.AppStr("GpsConvertUrl") ?? "http://api.map.baidu.com/ag/coord/convert") + "?from=0&to=4&x=" + x + "&y=" + y + "";
             System.Net.WebClient wClient = new System.Net.WebClient();
             // Sends a POST with an empty body; network errors from WebClient are not caught here.
             string ret = wClient.UploadString(url, "");
