@@ -512,7 +512,7 @@ namespace SelveZa.util
                 catch { }
           
         }
-        static NamedPipeClientStream pipeClient = new NamedPipeClientStream("127.0.0.1", "YtMonitor", PipeDirection.InOut, PipeOptions.Asynchronous, System.Security.Principal.TokenImpersonationLevel.None);
+        static NamedPipeClientStream pipeClient = new NamedPipeClientStream(".", "YtMonitor", PipeDirection.InOut, PipeOptions.Asynchronous, System.Security.Principal.TokenImpersonationLevel.None);
         static StreamWriter sw = null;
         static Timer monitor;
 
