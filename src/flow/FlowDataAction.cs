@@ -23,13 +23,14 @@ namespace SelveZa.flow
         /// <returns></returns>
         public static string SaveFlowData(OrmDao orm, FlowData data)
         {
-            // An existing record for the same class and key is updated in place. Only FEditDate
-            // changes, plus FApplyTime when the status is 6; the other fields of data are not
-            // written.
+            // An existing record for the same class and key is updated in place: FStatus,
+            // FDataStatus and FEditDate change, plus FApplyTime when the status is 6.
             if (orm.tag("$vis").orm("SYS_Valdevel_Flow_Data").Exits("FClassName=? and FKeyValue=?", data.FClassName,data.FKeyValue))
             {
                 FlowData olddata = orm.tag("$vis").Get<FlowData>("*", "FClassName=? and FKeyValue=?", data.FClassName, data.FKeyValue);
                 olddata.FEditDate = DateTime.Now;
+                olddata.FStatus = data.FStatus;
+                olddata.FDataStatus = data.FDataStatus;
                 if (olddata.FStatus == 6)
                 {
                     // Seconds between the incoming data's add and edit dates. For example, added
@@ -88,7 +89,7 @@ namespace SelveZa.flow
                                     }
                                     else if (name.Equals("fint2"))
                                     {
-                                        node.FInt1 = int.Parse(val.ToString());
+                                        node.FInt2 = int.Parse(val.ToString());
                                     }
                                     else if (name.Equals("fstr"))
                                     {

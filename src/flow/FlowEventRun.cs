@@ -48,6 +48,7 @@ namespace SelveZa.flow
                     ea.SetDao(orm.getDao());
                     object rs = ea.Exe(orm.action.Param.Param, null, null, null, orm.action.ArrayParams, out rxs);
                     orm.action.Param[ob + ".rs"]=rs;
+                    orm.action.Param["ClassName"] = tmpClassName;
                 }
                 
             }

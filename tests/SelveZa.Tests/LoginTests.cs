@@ -29,12 +29,13 @@ namespace SelveZa.Tests
     {
         class Req : SimpleWorkerRequest
         {
-            readonly string cookie;
-            public Req(string cookie) : base("/", AppDomain.CurrentDomain.BaseDirectory, "default.aspx", "", new StringWriter()) { this.cookie = cookie; }
+            readonly string cookie, host;
+            public Req(string cookie, string host) : base("/", AppDomain.CurrentDomain.BaseDirectory, "default.aspx", "", new StringWriter()) { this.cookie = cookie; this.host = host; }
             public override string MapPath(string p) { return AppDomain.CurrentDomain.BaseDirectory + p; }
-            public override string GetServerName() { return "i5.login"; }
+            public override string GetServerName() { return host; }
             public override string GetKnownRequestHeader(int i) { return i == HeaderCookie ? cookie : base.GetKnownRequestHeader(i); }
         }
+        public string Host = "i5.login";
         public SessionStateItemCollection Session = new SessionStateItemCollection();
         public string Sid = Guid.NewGuid().ToString("N");
         public readonly Dictionary<string, string> Cookies = new Dictionary<string, string>();
@@ -42,7 +43,7 @@ namespace SelveZa.Tests
         public object Run(string opt, params object[] kv) { return On("SelveZa.action.LoginAction", opt, kv); }
         public object On(string cls, string opt, params object[] kv)
         {
-            HttpContext c = new HttpContext(new Req(string.Join("; ", Cookies.Select(k => k.Key + "=" + k.Value))));
+            HttpContext c = new HttpContext(new Req(string.Join("; ", Cookies.Select(k => k.Key + "=" + k.Value)), Host));
             SessionStateUtility.AddHttpSessionStateToContext(c, new HttpSessionStateContainer(Sid, Session, new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
             HttpContext.Current = c;
             try { return Act.Run(cls, opt, kv); }

@@ -65,18 +65,19 @@ namespace SelveZa.Tests
             return d;
         }
 
-        public static string Get(string query, CookieContainer cookies = null)
+        public static string Get(string query, CookieContainer cookies = null, string host = null)
         {
-            byte[] b = GetBytes(query, cookies);
+            byte[] b = GetBytes(query, cookies, host);
             return b == null ? null : System.Text.Encoding.UTF8.GetString(b);
         }
 
-        public static byte[] GetBytes(string query, CookieContainer cookies = null)
+        public static byte[] GetBytes(string query, CookieContainer cookies = null, string host = null)
         {
             try
             {
                 HttpWebRequest rq = (HttpWebRequest)WebRequest.Create(Url + "?" + query);
                 rq.CookieContainer = cookies;
+                if (host != null) rq.Host = host;
                 rq.Timeout = 60000;
                 using (WebResponse rs = rq.GetResponse())
                 using (MemoryStream m = new MemoryStream())
