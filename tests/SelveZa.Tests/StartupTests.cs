@@ -18,7 +18,7 @@ namespace SelveZa.Tests
         public const string Q = "ClassName=SelveZa.valdevel.task.";
         public readonly Dictionary<int, string> Tid = new Dictionary<int, string>();
 
-        public static JObject Call(string query) { return JObject.Parse(WebFixture.Get(Q + query + "&DB_Conn=VISDB")); }
+        public static JObject Call(string query) { return JObject.Parse(WebFixture.LoggedIn(Q + query + "&DB_Conn=VISDB")); }
         public static JToken Data(string query) { return Call(query)["data"]; }
         public static JArray Runs(string tid) { return (JArray)Data("TaskInfoTimeAction.find&Status=0&Tid=" + tid); }
 
@@ -114,8 +114,8 @@ namespace SelveZa.Tests
             Assert.Contains("\"data\":\"echo x\"", WebFixture.Get("ClassName=PlugProbe.PlugAction.Echo&a=x"));
             Assert.Contains("\"data\":\"plug-in resource\"", WebFixture.Get("ClassName=SelveZa.valdevel.ResManage.loadstr&name=PlugProbe.res.txt"));
             Assert.Contains("\"msg\":\"无效的资源！\"", WebFixture.Get("ClassName=SelveZa.valdevel.ResManage.loadstr&name=nope"));
-            Assert.Contains("\\nAssemblysCount:", WebFixture.Get("ClassName=SelveZa.action.SysAction.Print"));
-            Assert.Contains("\"data\":true", WebFixture.Get("ClassName=SelveZa.action.SysAction.removeType&typeName=nope"));
+            Assert.Contains("\\nAssemblysCount:", WebFixture.LoggedIn("ClassName=SelveZa.action.SysAction.Print"));
+            Assert.Contains("\"data\":true", WebFixture.LoggedIn("ClassName=SelveZa.action.SysAction.removeType&typeName=nope"));
         }
     }
 

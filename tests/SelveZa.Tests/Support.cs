@@ -69,6 +69,33 @@ namespace SelveZa.Tests
             return d;
         }
 
+        static CookieContainer jar;
+        /// <summary>
+        /// As a logged-in user (i8user, of the platform organisation) on host i8.task, a platform of sid 0
+        /// (the TaskSid setting): with IsQyRight on, unlogged calls reach only LoginFilter.
+        /// </summary>
+        public static string LoggedIn(string query)
+        {
+            if (jar == null)
+            {
+                new LoginTests();
+                using (SelveZa.db.Dao v = new SelveZa.db.Dao("VISDB"))
+                {
+                    v.En("delete from SYS_EP_SYSCONFIG where kid=?", 90800);
+                    v.En("insert into SYS_EP_SYSCONFIG (kid,sid,url,sysname,orgcode) values (?,?,?,?,?)", 90800, 0, "i8.task", "i8", 905001);
+                }
+                using (SelveZa.db.Dao d = new SelveZa.db.Dao("DbDefault"))
+                {
+                    d.En("delete from DICTUSER where Userid=?", 908101);
+                    d.En("insert into DICTUSER (Userid,Xname,UserName,Userpwd,Orgcode,Depid,Sid,Ifuse) values (?,?,?,?,?,?,?,?)",
+                        908101, "I8用户", "i8user", SelveZa.util.StringUtil.GetMd5("i5pw"), 905001, 905011, 0, 1);
+                }
+                jar = new CookieContainer();
+                Get("ClassName=SelveZa.action.LoginAction.Login&username=i8user&password=i5pw&OS=t", jar, "i8.task");
+            }
+            return Get(query, jar, "i8.task");
+        }
+
         public static string Get(string query, CookieContainer cookies = null, string host = null)
         {
             byte[] b = GetBytes(query, cookies, host);
