@@ -100,26 +100,21 @@ namespace SelveZa.db
             foreach (YMemberMapping p in m)
             {
                 if (!IsCol(m, p)) continue;
+                object v = Val(p, obj);
                 if (p.Att.IsKey && "{autodb}".Equals(p.Att.DefValue, StringComparison.OrdinalIgnoreCase)) auto = p;
-                else if (Val(p, obj) != null) d[p.MappingName] = Val(p, obj);
+                else if (v != null) d[p.MappingName] = v;
             }
-            List<object> ps = new List<object>();
-            string sql = DaoUtil.getInsertStr(d, Tab(m), ps);
             if (auto == null)
             {
-                Chk(dao.En(sql, ps.ToArray()));
+                List<object> ps = new List<object>();
+                Chk(dao.En(DaoUtil.getInsertStr(d, Tab(m), ps), ps.ToArray()));
             }
             else
             {
-                // 数据库自增主键：与 Dao.InsertId 相同，按 getReturnStr 取回新值
-                string r = dao.Db.getReturnStr().Replace("[id]", auto.MappingName).Replace("[table]", Tab(m));
-                object id;
-                if (r.StartsWith("[Open]"))
-                {
-                    Chk(dao.En(sql, ps.ToArray()));
-                    id = Chk(dao.Es(r.Substring(6)));
-                }
-                else id = Chk(dao.Es(sql + " " + r, ps.ToArray()));
+                // 数据库自增主键：由 Dao.InsertId 插入并取回新值
+                dao.ClearParam();
+                dao.AddParams(d);
+                int id = Chk(dao.InsertId(Tab(m), auto.MappingName));
                 YReflectionUtils.SetMemberValue(auto.Member, obj, BaseType.GetObject(auto.ValueType, id));
             }
             Sync(QQueryType.Add, obj, m);
