@@ -126,21 +126,11 @@ namespace SelveZa.util
         }
 
         /// <summary>
-        /// DES加密（CBC），密钥与向量取 key 的 MD5 前8字节，结果为Base64
+        /// DES加密：与客户端配置文件相同的 SoftReg.EnText（十六进制结果）
         /// </summary>
         public static string enDes(string s, string key)
         {
-            byte[] k;
-            using (MD5 md5 = MD5.Create())
-            {
-                k = md5.ComputeHash(Encoding.UTF8.GetBytes(key)).Take(8).ToArray();
-            }
-            using (DESCryptoServiceProvider des = new DESCryptoServiceProvider { Key = k, IV = k })
-            using (ICryptoTransform tr = des.CreateEncryptor())
-            {
-                byte[] b = Encoding.UTF8.GetBytes(s);
-                return Convert.ToBase64String(tr.TransformFinalBlock(b, 0, b.Length));
-            }
+            return new SoftReg().EnText(s, key);
         }
 
         public static string fromBase64ToString(string s)
