@@ -1,22 +1,32 @@
-// Stand-in for Oracle ODP.NET unmanaged (Oracle.DataAccess.dll, namespace Oracle.DataAccess.Client),
-// not the vendor's code: no registry serves that package (NuGet has only the managed driver, under
-// another namespace). It carries what SelveZa.db.OraSqlDB uses, on the System.Data.Common base
-// classes, so the adapter's own code (parameters, SQL rewriting, paging) runs; there is no Oracle
-// server here, so opening a connection or running a command fails with a clear message.
+// Stand-in for Oracle ODP.NET unmanaged (Oracle.DataAccess.dll, namespace Oracle.DataAccess.Client)
+// and, built with DEVART by stubs/Devart.Data.Oracle, for Devart dotConnect for Oracle
+// (Devart.Data.Oracle.dll, commercial); not the vendors' code: no registry serves either package
+// (NuGet has only Oracle's managed driver, under another namespace). It carries what SelveZa.db.OraSqlDB
+// and OracSqlDB use, on the System.Data.Common base classes, so the adapters' own code (parameters,
+// SQL rewriting, paging) runs; there is no Oracle server here, so opening a connection or running a
+// command fails with a clear message.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
 
+#if DEVART
+namespace Devart.Data.Oracle
+#else
 namespace Oracle.DataAccess.Client
+#endif
 {
     /// <summary>
     /// Oracle parameter types (0 = not set: the type follows DbType).
     /// </summary>
     public enum OracleDbType
     {
+#if DEVART
+        Raw = 1
+#else
         RefCursor = 1
+#endif
     }
 
     /// <summary>
@@ -29,9 +39,16 @@ namespace Oracle.DataAccess.Client
             ConnectionString = connectionString;
         }
 
+#if DEVART
+        /// <summary>
+        /// No connection is ever opened, so no pool holds any: there is nothing to clear.
+        /// </summary>
+        public static void ClearAllPools() { }
+#endif
+
         internal static Exception NoServer()
         {
-            return new InvalidOperationException("Oracle.DataAccess stand-in: no Oracle server is available on this machine");
+            return new InvalidOperationException(typeof(OracleConnection).Assembly.GetName().Name + " stand-in: no Oracle server is available on this machine");
         }
 
         public override string ConnectionString { get; set; }
