@@ -140,7 +140,7 @@ namespace SelveZa.valdevel
                 retd.data = CacheManage.Get<String>(md5, "Action");
                 // Cached responses with empty data or an error code are ignored, except for opt
                 // "emp".
-                if (!"emp".Equals(opt) && retd.data!=null && (retd.data.Contains("\"data\": []") || retd.data.Contains("\"code\": \"Err\"")))
+                if (!"emp".Equals(opt) && retd.data!=null && (retd.data.Contains("\"data\":[]") || retd.data.Contains("\"code\":\"-1\"")))
                 {//如果数据为空时或Err不使用缓存
                     retd.data = null;
                 }

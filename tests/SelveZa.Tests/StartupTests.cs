@@ -112,7 +112,7 @@ namespace SelveZa.Tests
         public void PlugIn_ClassAnswersAndResourceIsServed()
         {
             Assert.Contains("\"data\":\"echo x\"", WebFixture.Get("ClassName=PlugProbe.PlugAction.Echo&a=x"));
-            Assert.Contains("\"data\":\"plug-in resource\"", WebFixture.Get("ClassName=SelveZa.valdevel.ResManage.loadstr&name=PlugProbe.res.txt"));
+            Assert.Equal("plug-in resource", WebFixture.Get("ClassName=SelveZa.valdevel.ResManage.loadstr&name=PlugProbe.res.txt"));
             Assert.Contains("\"msg\":\"无效的资源！\"", WebFixture.Get("ClassName=SelveZa.valdevel.ResManage.loadstr&name=nope"));
             Assert.Contains("\\nAssemblysCount:", WebFixture.LoggedIn("ClassName=SelveZa.action.SysAction.Print"));
             Assert.Contains("\"data\":true", WebFixture.LoggedIn("ClassName=SelveZa.action.SysAction.removeType&typeName=nope"));

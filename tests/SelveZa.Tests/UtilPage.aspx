@@ -1,6 +1,7 @@
 <%@ Page Language="C#" %>
 <%@ Import Namespace="SelveZa.util" %>
-<%-- Copied by UtilTests into web/t_util/: runs the request-bound helpers inside a real request. --%>
+<%-- Copied by UtilTests into web/t_util/: runs the request-bound helpers inside a real request;
+     ValdevelTests has it reload the action-cache settings. --%>
 <%
 switch (Request.QueryString["t"])
 {
@@ -23,6 +24,9 @@ switch (Request.QueryString["t"])
     case "img":
         YFileLocal.DeleteUpFile("/t_util/up/a.jpg");
         YFileLocal.WebOutFile(Context, Server.MapPath("up/b.jpg"));
+        break;
+    case "acache":
+        SelveZa.valdevel.ActionCacheManager.checkEd();
         break;
 }
 %>

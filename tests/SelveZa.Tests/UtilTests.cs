@@ -35,7 +35,7 @@ namespace SelveZa.Tests
         static readonly string WebDir = Path.Combine(WebFixture.Root, "web", "t_util");
 
         /// <summary>Requests UtilPage.aspx, copied into web/t_util/, with the given query.</summary>
-        static HttpWebResponse Page(string query)
+        internal static HttpWebResponse Page(string query)
         {
             Directory.CreateDirectory(WebDir);
             File.Copy(Path.Combine(WebFixture.Root, "tests", "SelveZa.Tests", "UtilPage.aspx"), Path.Combine(WebDir, "p.aspx"), true);

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Web;
 using SelveZa.action;
 using SelveZa.db;
 using SelveZa.orm;
@@ -30,6 +29,7 @@ namespace SelveZa.Tests
         public int Qty { get; set; }
     }
 
+    [Collection("web")]
     public class ValdevelTests : HostTest
     {
         [Fact]
@@ -109,24 +109,33 @@ namespace SelveZa.Tests
         }
 
         [Fact]
-        public void ActionCache_KeysConfiguredActionsAndKeepsTheirReplies()
+        public void ActionCache_PageAnswersConfiguredActionsFromTheCacheUntilCleared()
         {
-            ActionCacheManager.checkEd();
             using (OrmDao vis = new OrmDao("VISDB"))
             {
-                vis.getDao().En("delete from SYS_Action_Cache where caction=?", "SelveZa.Tests.I9.Get");
-                vis.Add(new ActionCache { caction = "SelveZa.Tests.I9.Get", cparam = "t,1,2", pcparam = "_r" });
+                vis.getDao().En("delete from SYS_Action_Cache where cparam=?", "i19,1");
+                UtilTests.Page("t=acache").Close();
+                vis.Add(new ActionCache { caction = "SelveZa.action.ItemAction.list", cparam = "i19,1", gqm = 5 });
+                vis.Add(new ActionCache { caction = "SelveZa.action.SysAction.Print", cparam = "i19,1", gqm = 5 });
+                UtilTests.Page("t=acache").Close();
             }
-            ActionCacheManager.checkEd();
-            ActionData d = ActionCacheManager.getActionGet("SelveZa.Tests.I9", "Get", new HttpRequest("", "http://127.0.0.1/", "t=1&_r=8&q=a"));
-            Assert.Null(d.data);
-            ActionCacheManager.add(d.md5, d.key, "{\"code\":\"0\"}");
-            Assert.Equal("{\"code\":\"0\"}", ActionCacheManager.getActionGet("SelveZa.Tests.I9", "Get", new HttpRequest("", "http://127.0.0.1/", "t=1&_r=9&q=a")).data);
-            Assert.Null(ActionCacheManager.getActionGet("SelveZa.Tests.I9", "Get", new HttpRequest("", "http://127.0.0.1/", "t=3&q=a")));
-            Assert.Null(ActionCacheManager.getActionGet("SelveZa.Tests.I9", "Put", new HttpRequest("", "http://127.0.0.1/", "t=1")));
-            Dictionary<string, object> p = new Dictionary<string, object> { { "ClassName", "SelveZa.valdevel.ResManage" }, { "YtOpt", "loadstr" } };
-            ParamValid.Valid(p);
-            Assert.Equal(new object[] { 1, 1 }, new[] { p["No_CreatDao"], p["yt_outhtml"] });
+            string r = "&r=" + DateTime.Now.Ticks + "&pid=i19r&ItemStr=orm%3DSelveZa.valdevel.orm.BaseDictArea%26where%3DSUPERCODE%3D'i19r'";
+            Func<string, string> list = q => WebFixture.Get("ClassName=SelveZa.action.ItemAction.list&i19=" + q + r);
+            using (Dao d = new Dao("DbDefault"))
+            {
+                d.En("delete from DictArea where SUPERCODE=?", "i19r");
+                Assert.Contains("\"data\":[]", list("1"));
+                d.En("insert into DictArea (CODE,NAME,SUPERCODE,OrgCode) values (?,?,?,?)", "i19a", "甲", "i19r", 0);
+                Assert.Contains("甲", list("1"));
+                d.En("update DictArea set NAME=? where CODE=?", "乙", "i19a");
+            }
+            Assert.Contains("甲", list("1"));
+            Assert.Contains("乙", list("2"));
+            Assert.Contains("乙", WebFixture.Get("ClassName=SelveZa.action.AreaDataAction.findTree&i19=1" + r));
+            WebFixture.LoggedIn("ClassName=SelveZa.action.SysAction.DeleteAllCache&ctype=Action&vTag=SelveZa.action.ItemAction.list");
+            Assert.Contains("乙", list("1"));
+            Assert.Contains("没有操作的权限", WebFixture.Get("ClassName=SelveZa.action.SysAction.Print&i19=1" + r));
+            Assert.Contains("AssemblysCount:", WebFixture.LoggedIn("ClassName=SelveZa.action.SysAction.Print&i19=1" + r));
         }
     }
 }

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using SelveZa.action;
 using SelveZa.db;
 using SelveZa.util;
+using SelveZa.valdevel;
 
 namespace SelveZa.net.YtHttp
 {
@@ -17,6 +18,7 @@ namespace SelveZa.net.YtHttp
             // With yt_directout=1, a successful call writes only the data instead of the envelope.
             bool directout = "1".Equals(Get("yt_directout"));
             RBaseMsg msg = new RBaseMsg();
+            ActionData cache = null;
             try
             {
                 EveAction exe = new EveAction();
@@ -33,6 +35,20 @@ namespace SelveZa.net.YtHttp
                 Object[] values = new Object[] { };
 
                 Dictionary<string, Object> hsa = GetAllParam();
+                ParamValid.Valid(hsa);
+                // Class and method split as EveAction splits them when YtOpt is not given.
+                string cname = Get("ClassName") + "", copt = Get("YtOpt");
+                if (string.IsNullOrEmpty(copt) && cname.Contains("."))
+                {
+                    copt = cname.Substring(cname.LastIndexOf('.') + 1);
+                    cname = cname.Substring(0, cname.LastIndexOf('.'));
+                }
+                cache = ActionCacheManager.getActionGet(cname, copt, Request);
+                if (cache != null && cache.data != null)
+                {
+                    Write(cache.data);
+                    return;
+                }
 
                 string username = Get("username");
                 string userpwd = Get("userpwd");
@@ -69,21 +85,9 @@ namespace SelveZa.net.YtHttp
                 msg.data = null;
                 Log(Error.Message);
             }
-            if (directout)
-            {
-                if ("0".Equals(msg.code))
-                {
-                    Write(JsonHelper.SerializeObject(msg.data));
-                }
-                else
-                {
-                    Write(JsonHelper.SerializeObject(msg));
-                }
-            }
-            else
-            {
-                Write(JsonHelper.SerializeObject(msg));
-            }
+            string outs = JsonHelper.SerializeObject(directout && "0".Equals(msg.code) ? msg.data : msg);
+            Write(outs);
+            if (cache != null && "0".Equals(msg.code)) ActionCacheManager.add(cache.md5, cache.key, outs);
         }
     }
 }
