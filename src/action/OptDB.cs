@@ -220,7 +220,7 @@ namespace SelveZa.action
             {
                 int pagesize = int.Parse(opt.param["pageSize"].ToString());
                 int page = int.Parse(opt.param["page"].ToString());
-                opt.OutObj = dao.find(s, (page - 1) * pagesize, pagesize);
+                opt.OutObj = dao.find(s, (page - 1) * pagesize + 1, page * pagesize);
                 if (opt.param.ContainsKey("isChangeKey")) {
                     int oid = s.Trim().ToLower().IndexOf("from ");
                     s = "select count(*) " + s.Substring(oid);

@@ -174,13 +174,13 @@ namespace SelveZa.db
           }
             string[] ss=sql.Split('?');
             StringBuilder sb=new StringBuilder();
-            int z = ss.Length - 1;
+            int z = ss.Length - 1, n = 0;
             for (int i = 0; i < ss.Length; i++)
             {
                 if (i != z)
                 {
                     // "?NAME" (getTpf() + name, as Insert/Update build) is a named parameter and stays
-                    sb.Append(ss[i] + (ss[i + 1].Length > 0 && (char.IsLetter(ss[i + 1][0]) || ss[i + 1][0] == '_') ? "?" : "?P" + i));
+                    sb.Append(ss[i] + (ss[i + 1].Length > 0 && (char.IsLetter(ss[i + 1][0]) || ss[i + 1][0] == '_') ? "?" : "?P" + n++));
                 }
                 else
                 {

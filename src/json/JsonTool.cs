@@ -168,7 +168,7 @@ namespace SelveZa.json
                         }
                         else
                         {
-                            jsonString.Append(objcol.ToString());
+                            jsonString.Append(objcol is bool ? toJson(objcol) : objcol.ToString());
                         }
                     }
                     else

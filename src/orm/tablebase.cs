@@ -299,9 +299,9 @@ namespace SelveZa.orm
             dao.addList(info.List);
 
             if (startRow< 0)
-                t = dao.find(" from " + info.Table.Table + w);
+                t = dao.find(" from " + info.Table.Table + " " + w);
             else
-                t = dao.find(" from " + info.Table.Table + w, startRow, maxRow);
+                t = dao.find(" from " + info.Table.Table + " " + w, startRow, maxRow);
             dao.clearParam();
             return t;
         }
@@ -318,9 +318,9 @@ namespace SelveZa.orm
             dao.addList(info.List);
 
             if (startRow < 0)
-                t = dao.find(" from " + info.Table.Table + w, param);
+                t = dao.find(" from " + info.Table.Table + " " + w, param);
             else
-                t = dao.find(" from " + info.Table.Table + w, startRow, maxRow, param);
+                t = dao.find(" from " + info.Table.Table + " " + w, startRow, maxRow, param);
             dao.clearParam();
             return t;
         }

@@ -45,13 +45,11 @@ namespace SelveZa.util
         }
         public String Get()
         {
+            String a = stt.ToString();
             if (cc.Length > 0)
             {
-                // This appends to the condition buffer itself, so each further Get or ToString
-                // call adds another "@" segment.
-                stt.Append("@" + cc.ToString());
+                a += "@" + cc.ToString();
             }
-            String a = stt.ToString();
             // With no conditions, "##" leaves an empty fourth field so the delete flag stays
             // fifth, e.g. "Db#T#id##1".
             if (a.Length == 0)

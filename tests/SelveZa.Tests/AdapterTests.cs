@@ -138,7 +138,7 @@ namespace SelveZa.Tests
             Assert.True(od.Exits("code=?", code));
             ObjDao plain = new ObjDao("LiteObj") { Dao = new Dao("SqliteDb") };
             Assert.Equal(code, ((LiteObj)plain.Get("name='y' and code='" + code + "'")).code);
-            Assert.Single(plain.Find("code='" + code + "'", 1, 5));
+            Assert.Single(plain.Find("where code='" + code + "'", 1, 5));
             Assert.True(od.del(o));
             Assert.False(od.Exits("code=?", code));
             Assert.Same(ObjFactory.get<IDataBase>("SelveZa.db.SQLiteDB", true), ObjFactory.get<IDataBase>("SelveZa.db.SQLiteDB", true));
@@ -159,6 +159,7 @@ namespace SelveZa.Tests
             ObjDao<LiteObj> od = new ObjDao<LiteObj>(new Dao("SqliteDb"));
             od.save(new LiteObj { code = code, name = "p" });
             Assert.Contains(od.Find("", new object[0]), o => o.code == code);
+            Assert.Single(od.Find("where code=?", new object[] { code }));
         }
 
         [Fact]
@@ -207,6 +208,7 @@ namespace SelveZa.Tests
                 js.Update(Js("qty", 9), "where code=?", "02");
                 List<JSObject> rows = js.order("id").col("id, code, qty").Fd((JSObject)null);
                 Assert.Equal("[{\"id\":1,\"code\":\"01\",\"qty\":3},{\"id\":2,\"code\":\"02\",\"qty\":9},{\"id\":3,\"code\":\"0101\",\"qty\":5}]", JsonTool.ListJSObjectToJson(rows));
+                Assert.Equal("[{\"ok\":true}]", JsonTool.ListJSObjectToJson(new List<JSObject> { Js("ok", true) }));
                 Assert.Equal("02", js.Get("qty>?", 8)["code"]);
             }
         }

@@ -61,8 +61,8 @@ namespace SelveZa.Tests
         {
             using (Dao dao = Rows("DbDefault"))
             {
-                Assert.Equal(1, dao.addParam("id", 30).addParam("code", "x").Insert("T_DAO4"));
-                Assert.Equal(1, dao.addParam("code", "y").Update("T_DAO4", "id=?", new object[] { 30 }));
+                Assert.Equal(1, dao.addParam("id", 30).addParam("code", "x").addParam("n", 2).Insert("T_DAO4"));
+                Assert.Equal(1, dao.addParam("code", "y").Update("T_DAO4", "id=? and n=?", new object[] { 30, 2 }));
                 Assert.Equal("y", dao.Es("select code from T_DAO4 where id=?", 30));
                 dao.En("create table if not exists T_DAO4_A (id int primary key auto_increment, name varchar(20))");
                 int id = dao.addParam("name", "a").InsertId("T_DAO4_A", "id");

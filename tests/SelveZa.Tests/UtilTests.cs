@@ -3,6 +3,7 @@ using System.CodeDom.Compiler;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Configuration;
+using System.Data;
 using System.Diagnostics;
 using System.Drawing;
 using System.Drawing.Imaging;
@@ -237,7 +238,9 @@ namespace SelveZa.Tests
             Thread.Sleep(30);
             Assert.InRange(int.Parse(Regex.Match(Profiler.StopAndPrint("run:"), "^run:(\\d+)ms$").Groups[1].Value), 25, 5000);
 
-            Assert.Equal("DbDefault#T_X#id#a=1;b=2;c=3@d#1", Unzip(new OptTable("DbDefault", "T_X", "id", "1").Add("a", "1").Add("b", "2").Seq(";c=3").AddNoQueryFiled("d").Get()));
+            OptTable ot = new OptTable("DbDefault", "T_X", "id", "1").Add("a", "1").Add("b", "2").Seq(";c=3").AddNoQueryFiled("d");
+            ot.Get();
+            Assert.Equal("DbDefault#T_X#id#a=1;b=2;c=3@d#1", Unzip(ot.Get()));
             Assert.Equal("VISDB#T_X#id", Unzip(new OptTable("VISDB", "T_X", "id").ToString()));
 
             List<CloneItem> src = new List<CloneItem> { new CloneItem { Name = "a" } };
@@ -334,9 +337,10 @@ namespace SelveZa.Tests
                 d.En("create table if not exists YtSysOperate (Id int auto_increment primary key, Name varchar(100), Url varchar(500))");
                 d.En("drop table if exists T_UTIL_OPT");
                 d.En("create table T_UTIL_OPT (id int auto_increment primary key, name varchar(50), qty int)");
+                d.En("insert into T_UTIL_OPT (name, qty) values ('a', 1), ('b', 1), ('c', 1)");
                 d.En("delete from YtSysOperate where Name like 'ut.%'");
                 string[] ops = { "ut.add", "add:T_UTIL_OPT|id|true", "ut.update", "update:T_UTIL_OPT|where id=@id", "ut.find", "find:from T_UTIL_OPT where qty=@qty",
-                    "ut.get", "get:count(*) from T_UTIL_OPT", "ut.del", "del:T_UTIL_OPT|id" };
+                    "ut.get", "get:count(*) from T_UTIL_OPT", "ut.del", "del:T_UTIL_OPT|id", "ut.page", "find:from T_UTIL_OPT order by id" };
                 for (int i = 0; i < ops.Length; i += 2) d.En("insert into YtSysOperate (Name, Url) values (?, ?)", ops[i], ops[i + 1]);
             }
             IRunOperate run = OpFactory.getIRunOperate("DB");
@@ -349,17 +353,19 @@ namespace SelveZa.Tests
                 { "add", add }, { "update", Op(run, "ut.update", "id", add.OutObj + "", "qty", "5") }, { "find", Op(run, "ut.find", "qty", "5") },
                 { "get", Op(run, "ut.get") }, { "del", Op(run, "ut.del", "id", add.OutObj + "") }, { "none", new Operate("ut.get") }
             };
+            Operate page = Op(run, "ut.page", "pageSize", "2", "page", "2");
             run.end();
+            Assert.Equal(new object[] { "c" }, ((DataTable)page.OutObj).Rows.Cast<DataRow>().Select(r => r["name"]));
             Assert.Equal("update", res["update"].Url.OpType);
             Assert.Equal(new[] { "T_UTIL_OPT", "where id=@id" }, res["update"].Url.OpParam);
             string xml = ActionUtil.outOpt(res);
-            Assert.Matches("(?s)^<add>\\d+</add><update>1</update><find>.*<name>甲</name>.*<qty>5</qty>.*</find><get>1</get><del>True</del>$", xml);
+            Assert.Matches("(?s)^<add>\\d+</add><update>1</update><find>.*<name>甲</name>.*<qty>5</qty>.*</find><get>4</get><del>True</del>$", xml);
             Assert.Equal("<xml><success>false</success><msg>m</msg><data>d</data></xml>", ActionUtil.msg(false, "m", "d"));
             Assert.Equal("<xml><success>true</success><msg>ok</msg></xml>", ActionUtil.msg(true, "ok"));
             using (Dao d = new Dao("DbDefault"))
             {
                 Assert.Contains("<name>乙</name>", ActionUtil.CDataToXml(d.find("select 'x' as t, '乙' as name")));
-                Assert.Equal(0L, Convert.ToInt64(d.Es("select count(*) from T_UTIL_OPT")));
+                Assert.Equal(3L, Convert.ToInt64(d.Es("select count(*) from T_UTIL_OPT")));
             }
         }
     }
