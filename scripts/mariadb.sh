@@ -30,6 +30,7 @@ CREATE USER IF NOT EXISTS 'selveza'@'127.0.0.1' IDENTIFIED BY 'selveza';
 GRANT ALL ON *.* TO 'selveza'@'127.0.0.1';
 SQL
     mariadb --no-defaults -uroot --socket="$SOCK" selveza_vis < "$ROOT/sql/vis.sql"
+    mariadb --no-defaults -uroot --socket="$SOCK" selveza_base < "$ROOT/sql/base.sql"
     ;;
   stop)
     [ -f "$DIR/mysqld.pid" ] && kill "$(cat "$DIR/mysqld.pid")" 2>/dev/null || true

@@ -17,6 +17,7 @@ if [ "$1" = "stop" ]; then
   exit 0
 fi
 dotnet build "$ROOT/SelveZa.csproj" -nologo -v:q -o "$ROOT/web/bin"
+dotnet build "$ROOT/tests/Plugin/Plugin.csproj" -nologo -v:q # the example plug-in that web.config's AutoRunAction names
 # web.config reads this file too: TestUrl is the address this start serves on.
 echo "<appSettings><add key=\"TestUrl\" value=\"http://127.0.0.1:$PORT\" /></appSettings>" > "$RUN/appSettings.config"
 bash "$ROOT/scripts/mariadb.sh" start

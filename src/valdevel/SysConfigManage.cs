@@ -35,8 +35,8 @@ namespace SelveZa.valdevel
         }
 
         /// <summary>
-        /// The configuration whose url is the requested host name; null outside a request or when
-        /// no row is bound to the host.
+        /// The configuration whose url is the requested host name; null outside a request. A host
+        /// with no row bound to it gets a configuration of sid 0 and organisation 0.
         /// </summary>
         public static ValdevelSysConfig getConfig()
         {
@@ -47,7 +47,7 @@ namespace SelveZa.valdevel
             if (configs.TryGetValue(host, out c)) return c;
             using (OrmDao orm = new OrmDao("VISDB"))
             {
-                c = orm.Get<ValdevelSysConfig>("*", "url=?", host);
+                c = orm.Get<ValdevelSysConfig>("*", "url=?", host) ?? new ValdevelSysConfig { usesys = "" };
             }
             configs[host] = c;
             return c;

@@ -74,7 +74,7 @@ namespace SelveZa.Tests
             HSvr.BaseUrl = WebFixture.Url;
             if (seeded) return;
             seeded = true;
-            foreach (Type t in new[] { typeof(BaseDictUser), typeof(BaseDepartMent), typeof(LoginLog), typeof(LoginSession), typeof(ValdevelRight), typeof(ValdevelRole_Right), typeof(ValdevelUORole) })
+            foreach (Type t in new[] { typeof(BaseDictUser), typeof(BaseDepartMent), typeof(LoginLog), typeof(LoginSession) })
                 ObjectManager.GetMemberMappings(t);
             using (Dao d = new Dao("DbDefault"))
             {

@@ -49,7 +49,7 @@ namespace SelveZa.Tests
         {
             AppDomain.CurrentDomain.SetData(".appVPath", "/");
             foreach (Type t in new[] { typeof(ValdevelSysConfig), typeof(BaseDepartMent), typeof(BaseDepart), typeof(BaseDictUser), typeof(LoginLog), typeof(LoginSession), typeof(LoginSet),
-                typeof(SysParam), typeof(ValdevelRight), typeof(ValdevelRole_Right), typeof(ValdevelUORole), typeof(UnLoginConfig), typeof(SerAuth), typeof(AuthLog), typeof(IpBmd), typeof(SysMgc), typeof(SysMgcFiter) })
+                typeof(SysParam), typeof(UnLoginConfig), typeof(SerAuth), typeof(AuthLog), typeof(IpBmd), typeof(SysMgc), typeof(SysMgcFiter) })
                 ObjectManager.GetMemberMappings(t);
             using (Dao v = new Dao("VISDB"))
             {

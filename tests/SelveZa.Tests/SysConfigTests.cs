@@ -22,7 +22,7 @@ namespace SelveZa.Tests
             if (seeded) return;
             seeded = true;
             AppDomain.CurrentDomain.SetData(".appVPath", "/");
-            foreach (Type t in new[] { typeof(ValdevelSysConfig), typeof(SysParam), typeof(SysParamSet), typeof(BaseDictValue), typeof(ValdevelProType), typeof(BaseDictArea),
+            foreach (Type t in new[] { typeof(ValdevelSysConfig), typeof(SysParam), typeof(SysParamSet), typeof(BaseDictValue), typeof(ValdevelProType),
                 typeof(SysDurl), typeof(BaseDepartMent), typeof(BaseDictUser), typeof(LoginLog), typeof(LoginSession), typeof(LoginSet) })
                 SelveZa.valdevel.ObjectManager.GetMemberMappings(t);
             using (Dao v = new Dao("VISDB"))
@@ -105,6 +105,7 @@ namespace SelveZa.Tests
         {
             Browser b = new Browser { Host = "i7.sys" };
             Assert.Equal(907001, b.On(A, "GetSOrgCode"));
+            Assert.Equal(0, new Browser { Host = "i17.unbound" }.On(A, "GetSOrgCode")); // a host with no row: organisation 0
             using (Dao v = new Dao("VISDB"))
             {
                 v.En("update SYS_EP_SYSCONFIG set orgcode=? where kid=?", 907002, 90700);

@@ -331,7 +331,6 @@ namespace SelveZa.Tests
         {
             using (Dao d = new Dao("DbDefault"))
             {
-                d.En("create table if not exists YtSysOperate (Id int auto_increment primary key, Name varchar(100), Url varchar(500))");
                 d.En("drop table if exists T_UTIL_OPT");
                 d.En("create table T_UTIL_OPT (id int auto_increment primary key, name varchar(50), qty int)");
                 d.En("delete from YtSysOperate where Name like 'ut.%'");
