@@ -14,7 +14,7 @@ namespace SelveZa.orm
         public string XName { get; set; }
         public int OrgCode { get; set; }
         public string OrgName { get; set; }
-        public SysOrgType OrgType { get; set; }
+        public SysOrgType OrgType { get; set; } = SysOrgType.YB;
         /// <summary>上级机构</summary>
         public int POrgCode { get; set; }
         /// <summary>外部（平台）机构编码</summary>

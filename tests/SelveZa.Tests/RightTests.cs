@@ -55,7 +55,7 @@ namespace SelveZa.Tests
             {
                 foreach (string s in new[] { "SYS_EP_SYSCONFIG where kid=90600", "SYS_PARAM where OrgCode=906001", "Sys_VALDEVEL_RIGHT where RCode like 'SelveZa.Tests.I6%'", "Sys_VALDEVEL_Role_Right where Rid like 'i6%'",
                     "Sys_VALDEVEL_UO_Role where Rid like 'i6%'", "SYS_Valdevel_UnLoginConfig where UClassName like 'SelveZa.Tests.I6%'", "Sys_Valdevel_SerAuth where ServiceCode like 'i6%'",
-                    "Sys_Valdevel_Auth_Log where ServiceCode like 'i6%'", "SYS_IpBmd where actionname like 'i6%'", "SYS_MGC where cid=906", "SYS_MGC_FIT where fid in (906,907)" })
+                    "Sys_Valdevel_Auth_Log where ServiceCode like 'i6%'", "SYS_IpBmd where actionname like 'i6%'", "SYS_MGC where cid in (906,908)", "SYS_MGC_FIT where fid in (906,907)" })
                     v.En("delete from " + s);
                 v.En("insert into SYS_EP_SYSCONFIG (kid,sid,url,sysname,orgcode) values (?,?,?,?,?)", 90600, 906, "i6.right", "i6", 906001);
                 v.En("insert into SYS_PARAM (Id,OrgCode,PName,PValue) values (?,?,?,?)", 1000, 906001, "认证", "SelveZa.Tests.I6Rights");
@@ -175,9 +175,14 @@ namespace SelveZa.Tests
         [Fact]
         public void Mgc_MasksOrRefusesListedWordsAfterReload()
         {
-            Browser a = As("admin");
+            Browser a = As("admin"), u = new Browser { Host = "i6.right" };
+            u.Run("LoginByLoginId", "loginid", new Browser { Host = "i6.right" }.Login("i6user1").LoginId);
+            string w = "i6" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            using (Dao v = new Dao("VISDB")) v.En("insert into SYS_MGC (cid,cname) values (?,?)", 908, w);
+            Assert.Equal(true, u.On("SelveZa.action.SysAction", "reloadMgc")); // not the super organisation: no reload
+            Assert.Equal(w, a.On(I6.Probe, "Echo", "w", w));
             Assert.Equal(true, a.On("SelveZa.action.SysAction", "reloadMgc"));
-            Assert.Equal("a ****** b", a.On(I6.Probe, "Echo", "w", "a I6坏词 b"));
+            Assert.Equal("a ****** ******", a.On(I6.Probe, "Echo", "w", "a I6坏词 " + w));
             Assert.Equal("i6不能含敏感词", Err(() => a.On(I6.Probe, "Free", "w", "i6坏词")));
         }
 
