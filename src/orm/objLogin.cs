@@ -41,12 +41,12 @@ namespace SelveZa.orm
         /// 登录时间
         /// </summary>
 
-        [SelveZa.db.OField(Name = "登录时间", InputType = "TextBox")]
+        [SelveZa.db.OField(Name = "登录时间", InputType = "DateTime")]
         public DateTime LoginDate { get; set; }
         /// <summary>
         /// 退出时间
         /// </summary>
-        [SelveZa.db.OField(Name = "退出时间", InputType = "TextBox")]
+        [SelveZa.db.OField(Name = "退出时间", InputType = "DateTime")]
         public DateTime  OutDate { get; set; }
         /// <summary>
         /// 在线时长

@@ -127,10 +127,13 @@ namespace SelveZa.Tests
         {
             Browser b = new Browser();
             LoginSys u = b.Login("i5user1");
+            b.Run("setMmDay", "days", 7);
+            using (Dao d = new Dao("DbDefault")) d.En("update Sys_LoginLog set LoginDate=? where LoginId=?", DateTime.Now.AddSeconds(-5), u.LoginId);
             Assert.Equal(true, b.Run("Out"));
             Assert.Null(b.Run("Get"));
+            Assert.Null(b.Run("LoginByIp")); // logged out: the remembered browser is not logged in again
             using (Dao d = new Dao("DbDefault"))
-                Assert.NotNull(d.Es("select OutDate from Sys_LoginLog where LoginId=?", u.LoginId));
+                Assert.InRange(Convert.ToInt32(d.Es("select LoginTime from Sys_LoginLog where LoginId=?", u.LoginId)), 5, 6);
         }
 
         [Fact]

@@ -58,7 +58,11 @@ namespace SelveZa.Tests
                 JToken done = rs.Single(r => (int)r["Status"] == 6), next = rs.Single(r => (int)r["Status"] == 1);
                 Assert.Equal("echo 1", (string)done["ResMsg"]);
                 Assert.InRange((double)done["RunSc"], 0, 100); // not before its time
-                DateTime at = (DateTime)done["RunDateTime"];
+                DateTime at = (DateTime)done["RunDateTime"], sj = (DateTime)done["SJRunDateTime"];
+                // Added, started and finished times keep their time of day.
+                if (t == 1) Assert.InRange((at - (DateTime)Data("TaskInfoAction.get&Tid=" + runs.Tid[t])["AddDate"]).TotalSeconds, 59, 61);
+                Assert.InRange((sj - at).TotalSeconds - (double)done["RunSc"], -1, 1);
+                Assert.InRange(((DateTime)done["WcDateTime"] - sj).TotalSeconds - (double)done["RunTime"], -1, 1);
                 DateTime want = t == 2 ? at.AddDays(1) : t == 3 ? at.AddMonths(1) : at.AddSeconds((double)done["RunSc"] + 60);
                 Assert.InRange(((DateTime)next["RunDateTime"] - want).TotalSeconds, -2, 2);
             }
@@ -66,7 +70,10 @@ namespace SelveZa.Tests
             Assert.Equal(3, (int)f["Status"]);
             Assert.Contains("plug-in failed", (string)f["ErrMsg"]);
             using (Dao d = new Dao("VISDB"))
+            {
                 Assert.Equal(1L, Convert.ToInt64(d.Es("select count(*) from Sys_valdevel_taskinfo_log where Tid=?", runs.Tid[0])));
+                Assert.InRange(((DateTime)d.Es("select CrateDate from Sys_valdevel_taskinfo_log where Tid=?", runs.Tid[0]) - (DateTime)f["WcDateTime"]).TotalSeconds, 0, 2);
+            }
             Assert.Contains("\"POST /ytbase/system/default.aspx?yt_out_lay=1&ClassName=SelveZa.action.TestAction.Test ",
                 File.ReadAllText(Path.Combine(WebFixture.Root, ".local/web/nginx-access.log")));
 

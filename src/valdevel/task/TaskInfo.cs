@@ -25,7 +25,7 @@ namespace SelveZa.valdevel.task
         [OField(Name = "运行时间", IType = FiledInputType.DateTime)]
         public DateTime RunDateTime { set; get; }
 
-        [OField(Name = "实际运行时间")]
+        [OField(Name = "实际运行时间", IType = FiledInputType.DateTime)]
         public DateTime SJRunDateTime { set; get; }
 
         /// <summary>
@@ -35,7 +35,7 @@ namespace SelveZa.valdevel.task
         [OField(Name = "延迟", Precision = 3, Length = 10)]
         public double RunSc { set; get; }
 
-        [OField(Name = "完成时间")]
+        [OField(Name = "完成时间", IType = FiledInputType.DateTime)]
         public DateTime WcDateTime { set; get; }
 
         /// <summary>
@@ -103,7 +103,7 @@ namespace SelveZa.valdevel.task
         [OField(Name = "数据连接", IType = FiledInputType.TextBox)]
         public string DbConn { set; get; }
 
-        [OField(Name = "运行时间")]
+        [OField(Name = "运行时间", IType = FiledInputType.DateTime)]
         public DateTime CrateDate { set; get; }
     }
 }
