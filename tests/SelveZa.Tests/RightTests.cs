@@ -139,11 +139,10 @@ namespace SelveZa.Tests
             Assert.Equal(k, on("edit", new object[] { "Remark", "i6开放2" }));
             Assert.Equal("i6开放2", ((UnLoginConfig)on("get", new object[0])).Remark);
             Assert.Contains((List<UnLoginConfig>)on("find", new object[0]), u => u.UClassName == k);
-            RightManager.Init();
-            RightManager.IsQyRight = true;
             Assert.Equal(2, As(null).On(I6.Probe, "Free"));
             Assert.Equal(true, on("del", new object[0]));
             Assert.Null(on("get", new object[0]));
+            Assert.Equal("没有操作的权限！", Err(() => As(null).On(I6.Probe, "Free")));
         }
 
         [Fact]

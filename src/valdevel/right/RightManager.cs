@@ -55,6 +55,11 @@ namespace SelveZa.valdevel.right
             LoginFilter.Add(t);
         }
 
+        public static void RemoveFilter(string t)
+        {
+            LoginFilter.Remove(t);
+        }
+
         public static bool HaveBdsRight(OrmDao orm,string BdsRight){
             if(!string.IsNullOrEmpty(BdsRight)){
                 if("IsPt".Equals(BdsRight)){

@@ -39,6 +39,7 @@ namespace SelveZa.valdevel.right
         public string add(UnLoginConfig dycpage)
         {
             ormDao.Add(dycpage);
+            RightManager.AddFilter(dycpage.UClassName);
             return dycpage.UClassName;
         }
 
@@ -63,6 +64,7 @@ namespace SelveZa.valdevel.right
                 string[] sp = s.Split(',');
                 UnLoginConfig t = new UnLoginConfig();
                 t.UClassName = sp[0];
+                if (get(sp[0]) != null) RightManager.RemoveFilter(sp[0]);
                 ormDao.Delete(t);
             }
             return true;
