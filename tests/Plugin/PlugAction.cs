@@ -10,7 +10,7 @@ namespace PlugProbe
         public override bool IsValidRight(string Method) { return false; }
         public int Boot() { return ++boots; }
         public int Boots() { return boots; }
-        public string Echo(string a) { return "echo " + a; }
+        public string Echo(string a, string b) { return "echo " + a + b; }
         public string Fail() { throw new Exception("plug-in failed"); }
     }
 }

@@ -28,7 +28,7 @@ namespace SelveZa.Tests
             string[] times = { "0", "1", m.ToString("HH:mm"), m.ToString("dd HH:mm"), m.ToString("yyyy-MM-dd HH:mm"), "1" };
             for (int t = 0; t <= 5; t++)
                 Tid[t] = (string)Data("TaskInfoAction.add&Sid=0&TName=t" + t + "&RunType=" + (t == 0 ? 5 : t) + "&RunTime=" + Uri.EscapeDataString(times[t])
-                    + "&RunParam=a%3D1&RunClassName=PlugProbe.PlugAction." + (t == 0 ? "Fail" : "Echo"));
+                    + "&RunParam=" + (t == 5 ? "b%3D2" : "a%3D1") + "&RunClassName=PlugProbe.PlugAction." + (t == 0 ? "Fail" : "Echo"));
             // The scheduler polls every 20 s, the first time 80 s after the program came up.
             for (int i = 0; i < 30 && Tid.Values.Any(id => Runs(id).All(r => (int)r["Status"] < 3)); i++) Thread.Sleep(5000);
             Thread.Sleep(1000); // the log queue
@@ -56,7 +56,7 @@ namespace SelveZa.Tests
                 if (t == 3 && DateTime.Now.AddMonths(1).Day != DateTime.Now.Day) continue; // next month lacks the day
                 JArray rs = Runs(runs.Tid[t]);
                 JToken done = rs.Single(r => (int)r["Status"] == 6), next = rs.Single(r => (int)r["Status"] == 1);
-                Assert.Equal("echo 1", (string)done["ResMsg"]);
+                Assert.Equal(t == 5 ? "echo 2" : "echo 1", (string)done["ResMsg"]); // only its own RunParam
                 Assert.InRange((double)done["RunSc"], 0, 100); // not before its time
                 DateTime at = (DateTime)done["RunDateTime"];
                 DateTime want = t == 2 ? at.AddDays(1) : t == 3 ? at.AddMonths(1) : at.AddSeconds((double)done["RunSc"] + 60);

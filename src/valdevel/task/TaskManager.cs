@@ -269,9 +269,6 @@ namespace SelveZa.valdevel.task
 
                 i++;
                 List<TaskInfoTimeRun> rtasks = null;
-                // One parameter dictionary is shared by all runs in a poll, so keys from an
-                // earlier task's RunParam stay for later tasks unless overwritten.
-                Dictionary<string, object> parm = new Dictionary<string, object>();
                 rtasks = null;
                 using (OrmDao Dao = new OrmDao("VISDB"))
                 {
@@ -283,6 +280,7 @@ namespace SelveZa.valdevel.task
                     foreach (var ta in rtasks)
                     {
                         RunCount++;
+                        Dictionary<string, object> parm = new Dictionary<string, object>();
                         try
                         {
                             parm["RunDateTime"] = ta.RunDateTime;
