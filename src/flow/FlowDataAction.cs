@@ -33,9 +33,9 @@ namespace SelveZa.flow
                 olddata.FDataStatus = data.FDataStatus;
                 if (olddata.FStatus == 6)
                 {
-                    // Seconds between the incoming data's add and edit dates. For example, added
-                    // 10:00:00 and edited 10:05:30 gives 330.
-                    olddata.FApplyTime = (int)(data.FEditDate - data.FAddDate).TotalSeconds;
+                    // Seconds from the record's add date to this edit. For example, added
+                    // 10:00:00 and ended 10:05:30 gives 330.
+                    olddata.FApplyTime = (int)(olddata.FEditDate - olddata.FAddDate).TotalSeconds;
                 }
                 // The caller's object receives the existing FDid.
                 data.FDid = olddata.FDid;

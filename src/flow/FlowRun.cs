@@ -204,7 +204,7 @@ namespace SelveZa.flow
             {
                 FNode node = GetNodeById(curdata.Tid);
                 if (node == null) throw new Exception("Flow:获取节点数据失败" + curdata.Tid);
-                if (node.type.Equals("end round mix")) throw new Exception("Flow:该审批已经结束！");
+                if (node.type.Equals("end round")) throw new Exception("Flow:该审批已经结束！");
                 if (!node.type.Equals("start round mix"))
                 {
                     throw new Exception("Flow:该审批已经进行到【" + node.name + "】流程！");

@@ -160,12 +160,14 @@ namespace SelveZa.Tests
         {
             string fdid = Started(As("i10user2"), 3, 500);
             Browser a = As("i10user1");
+            System.Threading.Thread.Sleep(2000);
             Assert.Equal(fdid + "|" + A + "|单3!", a.On(A, "Next", "fdid", fdid, "line", "l3", "res", "好", "score", "7"));
-            Assert.Equal("6|2", Row("select concat(FStatus,'|',FDataStatus) from SYS_Valdevel_Flow_Data where FDid=?", fdid));
+            Assert.Matches("^6\\|2\\|[2-9]$", (string)Row("select concat(FStatus,'|',FDataStatus,'|',FApplyTime) from SYS_Valdevel_Flow_Data where FDid=?", fdid));
             Assert.Equal("n2:6,1,好,910101,0;n3:6,1,条件：线=同意,0;n4:6,1,条件：{d.Amount}<1000,7",
                 Row("select group_concat(concat(Tid,':',MStatus,',',IsApplyTg,',',if(Tid='n2',concat(ApplyRes,',',ApplyUserId),RRmark),',',FInt2) order by Nid separator ';') from SYS_Valdevel_Flow_Data_Run where FDid=?", fdid));
             Assert.Equal("2|910102", Bill(3));
             Assert.DoesNotContain("单3:", ((string)a.On(A, "Lists")).Split('|')[1]);
+            Assert.Equal("Flow:该审批已经结束！", Assert.Throws<Exception>(() => As("i10user2").On(A, "Start", "BillId", 3)).Message);
             fdid = Started(As("i10user2"), 4, 5000);
             Assert.Equal("begin|" + A + "|", a.On(A, "Next", "fdid", fdid, "line", "l3", "res", "好"));
             Assert.Equal("0|910102", Bill(4));
