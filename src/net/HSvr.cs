@@ -197,10 +197,7 @@ namespace SelveZa.net
         /// <param name="v"></param>
         public void AddCookie(string n, string v)
         {
-            if (package.cookies != null)
-            {
-                package.cookies.Add(new Cookie(n, v));
-            }
+            cookievalues[n] = v;
         }
         /// <summary>
         /// 指插入后面无论返回什么都直接输出，方便直接输出数据
@@ -386,6 +383,8 @@ namespace SelveZa.net
             if (cookievalues.Count > 0)
             {
                 package.cookievalues = cookievalues;
+                if (package.cookies == null) package.cookies = new CookieContainer();
+                foreach (var c in cookievalues) package.cookies.Add(new Uri(package.RootUrl + package.RequestURL), new Cookie(c.Key, c.Value));
             }
             package.Encoding = this._encoding;
             if (!string.IsNullOrEmpty(className))

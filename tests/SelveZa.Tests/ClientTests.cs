@@ -134,7 +134,9 @@ namespace SelveZa.Tests
                 YDict y = new YDict();
                 y["y"] = 7;
                 h.Add(y).Add(new ValdevelUORole { Rid = "r", UOCode = "u", EType = 2 });
+                h.AddCookie("c", "1");
                 h.get();
+                Assert.Equal("c=1", lp.Req.Headers["Cookie"]);
                 var f = HttpUtility.ParseQueryString(lp.Body);
                 Assert.Equal("2024-01-02 03:04:05|[1,2]||5|x|[3]|7|r|u|2", string.Join("|", f["t"], f["l"], f["n"], f["i"], f["a"], f["o"], f["y"], f["Rid"], f["UOCode"], f["EType"]));
             }
