@@ -49,6 +49,7 @@ namespace SelveZa.sysorm
                 {
                 }
             }
+            this.Close();
         }
 
         protected override void Dispose(bool disposing)

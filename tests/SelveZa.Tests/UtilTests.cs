@@ -280,13 +280,11 @@ namespace SelveZa.Tests
             File.Delete(soft + "/UtAppUpdateList.xml");
 
             // StartProcess, called by a client program at its start: the InitAlert dialog unzips the archive
-            // beside the client (closed here once shown), then the program in it is started.
+            // beside the client and closes, then the program in it is started.
             string client = Scratch("client"), app = client + "/ut_app/";
             Compile(client + "/pack/run.exe", "class P { static void Main() { System.IO.File.WriteAllText(\"started\", typeof(P).Assembly.Location); } }");
             new FastZip().CreateZip(client + "/ut_app.zip", client + "/pack", false, null);
-            Compile(client + "/client.exe", @"using System.Windows.Forms; class P { static void Main() {
-                new System.Threading.Thread(() => { while (Application.OpenForms.Count == 0) System.Threading.Thread.Sleep(100);
-                    Form f = Application.OpenForms[0]; System.Threading.Thread.Sleep(500); f.Invoke((MethodInvoker)f.Close); }) { IsBackground = true }.Start();
+            Compile(client + "/client.exe", @"class P { static void Main() {
                 SelveZa.util.SoftReg.StartProcess(""ut_app"", ""run.exe"", new System.Collections.Generic.Dictionary<string, string> { { ""server"", ""127.0.0.1"" } }); } }");
             ProcessStartInfo si = new ProcessStartInfo("mono", "client.exe") { WorkingDirectory = client, UseShellExecute = false };
             si.EnvironmentVariables["MONO_PATH"] = AppDomain.CurrentDomain.BaseDirectory;
