@@ -49,7 +49,7 @@ namespace SelveZa.valdevel.task
         [OField(Name = "运行次数", IType = FiledInputType.Hidden)]
         public int RunCout { set; get; }
 
-        [OField(Name = "添加时间", IType = FiledInputType.DateTime)]
+        [OField(Name = "添加时间", IType = FiledInputType.Hidden, Precision = 1)]
         public DateTime AddDate { set; get; }
 
         [OField(Name = "是否使用", IType = FiledInputType.ISNO, DefValue = "1")]
