@@ -74,8 +74,6 @@ namespace SelveZa.Tests
             HSvr.BaseUrl = WebFixture.Url;
             if (seeded) return;
             seeded = true;
-            foreach (Type t in new[] { typeof(BaseDictUser), typeof(BaseDepartMent), typeof(LoginLog), typeof(LoginSession) })
-                ObjectManager.GetMemberMappings(t);
             using (Dao d = new Dao("DbDefault"))
             {
                 d.En("delete from Sys_LoginSession where UserID=?", 912101);

@@ -64,7 +64,7 @@ namespace SelveZa.Tests
             if (seeded) return;
             seeded = true;
             AppDomain.CurrentDomain.SetData(".appVPath", "/");
-            foreach (Type t in new[] { typeof(I10Bill), typeof(FlowData), typeof(FlowDataRunNode), typeof(FlowUse), typeof(ValdevelSysConfig), typeof(BaseDepartMent), typeof(BaseDictUser), typeof(LoginLog), typeof(LoginSession), typeof(LoginSet) })
+            foreach (Type t in new[] { typeof(I10Bill), typeof(FlowData), typeof(FlowDataRunNode), typeof(FlowUse), typeof(LoginSet) })
                 SelveZa.valdevel.ObjectManager.GetMemberMappings(t);
             using (Dao v = new Dao("VISDB"))
             {

@@ -68,7 +68,7 @@ namespace SelveZa.Tests
             if (seeded) return;
             seeded = true;
             AppDomain.CurrentDomain.SetData(".appVPath", "/"); // HttpCookie reads web configuration through it
-            foreach (Type t in new[] { typeof(ValdevelSysConfig), typeof(BaseDepartMent), typeof(BaseDepart), typeof(BaseDictUser), typeof(LoginLog), typeof(LoginSession), typeof(LoginSet) })
+            foreach (Type t in new[] { typeof(LoginSet) })
                 ObjectManager.GetMemberMappings(t);
             using (Dao v = new Dao("VISDB"))
             {

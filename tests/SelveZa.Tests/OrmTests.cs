@@ -199,7 +199,6 @@ namespace SelveZa.Tests
                     Assert.Equal("t", Assert.Single(orm.Fd<OrmOrgRow>()).Name);
                 }
             });
-            ObjectManager.GetMemberMappings(typeof(BaseDepartMent));
             using (Dao d = new Dao("DbDefault"))
             {
                 OrmDao orm = new OrmDao(d, new BaseAction { Param = new YDict() });

@@ -48,8 +48,7 @@ namespace SelveZa.Tests
         static void Seed()
         {
             AppDomain.CurrentDomain.SetData(".appVPath", "/");
-            foreach (Type t in new[] { typeof(ValdevelSysConfig), typeof(BaseDepartMent), typeof(BaseDepart), typeof(BaseDictUser), typeof(LoginLog), typeof(LoginSession), typeof(LoginSet),
-                typeof(SysParam), typeof(UnLoginConfig), typeof(SerAuth), typeof(AuthLog), typeof(IpBmd), typeof(SysMgc), typeof(SysMgcFiter) })
+            foreach (Type t in new[] { typeof(LoginSet), typeof(SerAuth), typeof(AuthLog), typeof(IpBmd) })
                 ObjectManager.GetMemberMappings(t);
             using (Dao v = new Dao("VISDB"))
             {

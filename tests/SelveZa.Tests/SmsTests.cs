@@ -29,7 +29,7 @@ namespace SelveZa.Tests
             if (seeded) return;
             seeded = true;
             AppDomain.CurrentDomain.SetData(".appVPath", "/");
-            foreach (Type t in new[] { typeof(ValdevelSysConfig), typeof(SysParam), typeof(DxSendConfig), typeof(DxSendInfo), typeof(BaseDepartMent), typeof(BaseDepart), typeof(BaseDictUser) })
+            foreach (Type t in new[] { typeof(DxSendConfig), typeof(DxSendInfo) })
                 ObjectManager.GetMemberMappings(t);
             using (Dao v = new Dao("VISDB"))
             {

@@ -22,8 +22,7 @@ namespace SelveZa.Tests
             if (seeded) return;
             seeded = true;
             AppDomain.CurrentDomain.SetData(".appVPath", "/");
-            foreach (Type t in new[] { typeof(ValdevelSysConfig), typeof(SysParam), typeof(SysParamSet), typeof(BaseDictValue), typeof(ValdevelProType),
-                typeof(SysDurl), typeof(BaseDepartMent), typeof(BaseDictUser), typeof(LoginLog), typeof(LoginSession), typeof(LoginSet) })
+            foreach (Type t in new[] { typeof(BaseDictValue), typeof(ValdevelProType), typeof(SysDurl), typeof(LoginSet) })
                 SelveZa.valdevel.ObjectManager.GetMemberMappings(t);
             using (Dao v = new Dao("VISDB"))
             {
