@@ -13,7 +13,7 @@ CREATE TABLE IF NOT EXISTS Sys_VALDEVEL_UO_Role (Rid varchar(100) NOT NULL, UOCo
 -- classes' columns, as the ORM's probe for a missing table ("select count(1) from T where 1<>1") logs an error.
 CREATE TABLE IF NOT EXISTS SYS_MGC (cid int(20) NOT NULL, cname varchar(100), addDate datetime, userid int(20), xname varchar(100), PRIMARY KEY (cid));
 CREATE TABLE IF NOT EXISTS SYS_MGC_FIT (fid int(20) NOT NULL, cname varchar(100), cclass varchar(100), fnames varchar(100), isErr tinyint(1), alertErr varchar(500), addDate datetime, userid int(20), xname varchar(100), PRIMARY KEY (fid));
-CREATE TABLE IF NOT EXISTS Sys_valdevel_taskinfo (Tid varchar(100) NOT NULL, TName varchar(100), Sid int(20), RunType int(20), RunTime varchar(100), RunClassName varchar(500), RunParam varchar(2000), DbConn varchar(100), RunCout int(20), AddDate date, Ifuse int(20), PRIMARY KEY (Tid));
+CREATE TABLE IF NOT EXISTS Sys_valdevel_taskinfo (Tid varchar(100) NOT NULL, TName varchar(100), Sid int(20), RunType int(20), RunTime varchar(100), RunClassName varchar(500), RunParam varchar(2000), DbConn varchar(100), RunCout int(20), AddDate datetime, Ifuse int(20), PRIMARY KEY (Tid));
 CREATE TABLE IF NOT EXISTS Sys_Inc_Filter (myInc varchar(400) NOT NULL, fInc varchar(400), ftype int(20), Remark varchar(500), ifqy tinyint(1), PRIMARY KEY (myInc));
 CREATE TABLE IF NOT EXISTS SYS_Action_Cache (caction varchar(100) NOT NULL, cname varchar(100), cparam varchar(100), pcparam varchar(100), isLogin tinyint(1), gqm int(20), PRIMARY KEY (caction));
 CREATE TABLE IF NOT EXISTS SYS_Valdevel_UnLoginConfig (UClassName varchar(100) NOT NULL, Remark varchar(100), UserId varchar(100), XName varchar(100), AddDate datetime, PRIMARY KEY (UClassName));
