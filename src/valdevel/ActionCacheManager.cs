@@ -138,9 +138,9 @@ namespace SelveZa.valdevel
 
                 retd.md5 = md5;
                 retd.data = CacheManage.Get<String>(md5, "Action");
-                // Cached responses with empty data or an error code are ignored, except for opt
-                // "emp".
-                if (!"emp".Equals(opt) && retd.data!=null && (retd.data.Contains("\"data\":[]") || retd.data.Contains("\"code\":\"-1\"")))
+                // Cached responses with empty data (also the bare [] of yt_directout) or an error
+                // code are ignored, except for opt "emp".
+                if (!"emp".Equals(opt) && retd.data!=null && (retd.data.Contains("\"data\":[]") || "[]".Equals(retd.data) || retd.data.Contains("\"code\":\"-1\"")))
                 {//如果数据为空时或Err不使用缓存
                     retd.data = null;
                 }

@@ -125,8 +125,10 @@ namespace SelveZa.Tests
             {
                 d.En("delete from DictArea where SUPERCODE=?", "i19r");
                 Assert.Contains("\"data\":[]", list("1"));
+                Assert.Equal("[]", list("1&yt_directout=1"));
                 d.En("insert into DictArea (CODE,NAME,SUPERCODE,OrgCode) values (?,?,?,?)", "i19a", "甲", "i19r", 0);
                 Assert.Contains("甲", list("1"));
+                Assert.Contains("甲", list("1&yt_directout=1"));
                 d.En("update DictArea set NAME=? where CODE=?", "乙", "i19a");
             }
             Assert.Contains("甲", list("1"));
