@@ -46,14 +46,17 @@ namespace SelveZa.cache
             }
         }
         /// <summary>
-        /// Reads take no lock, while Add and Remove change the segments under loc.
+        /// Reads take loc too, as Add and Remove change the segments under it.
         /// </summary>
         public bool containsKey(string key) {
-            foreach (Dictionary<string, string> v in valList)
+            lock (loc)
             {
-                if (v.ContainsKey(key))
+                foreach (Dictionary<string, string> v in valList)
                 {
-                    return true;
+                    if (v.ContainsKey(key))
+                    {
+                        return true;
+                    }
                 }
             }
             return false;
@@ -73,11 +76,14 @@ namespace SelveZa.cache
         }
         public string Get(string key)
         {
-            foreach (Dictionary<string, string> v in valList)
+            lock (loc)
             {
-                if (v.ContainsKey(key))
+                foreach (Dictionary<string, string> v in valList)
                 {
-                    return v[key];
+                    if (v.ContainsKey(key))
+                    {
+                        return v[key];
+                    }
                 }
             }
             return null;
@@ -85,9 +91,12 @@ namespace SelveZa.cache
         public int Count()
         {
             int count = 0;
-            foreach (Dictionary<string, string> v in valList)
+            lock (loc)
             {
-                count += v.Count;
+                foreach (Dictionary<string, string> v in valList)
+                {
+                    count += v.Count;
+                }
             }
             return count;
         }
@@ -108,13 +117,16 @@ namespace SelveZa.cache
         public void printKey() {
             StringBuilder sb = new StringBuilder();
             int i = 0;
-            foreach (Dictionary<string, string> v in valList)
+            lock (loc)
             {
-                sb.AppendLine("---------------------"+i);
-                foreach (string key in v.Keys) {
-                    sb.AppendLine(key);
+                foreach (Dictionary<string, string> v in valList)
+                {
+                    sb.AppendLine("---------------------"+i);
+                    foreach (string key in v.Keys) {
+                        sb.AppendLine(key);
+                    }
+                    i++;
                 }
-                i++;
             }
             sb.AppendLine("End---------------------");
             // The key dump goes through the exception logger, wrapped as an Exception message.

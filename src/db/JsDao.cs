@@ -493,7 +493,7 @@ namespace SelveZa.db
           FieldInfo[] fileds = obj.GetFields(BindingFlags.Public);
           foreach (FieldInfo f in fileds)
           {
-            if (!(f.Name.Equals("orm") || f.Name.Equals("orm_key") || mykey.Contains(f.Name)))
+            if (!(f.Name.Equals("orm") || f.Name.Equals("orm_key") || Array.IndexOf(keys, f.Name) > -1))
             {
               SelveZa.log.Log.WriteLogs(f.Name+"---"+obj[f.Name], "jsdao", SelveZa.log.MsgLevel.Error);
               dao.addParam(f.Name, obj[f.Name]);

@@ -47,7 +47,7 @@ namespace SelveZa.db
                 }
                 if (paramType == YtDbType.String)
                 {
-                  parm.Size = 500;
+                  parm.Size = Math.Max(500, Convert.ToString(value).Length);
                 }
                 return parm;
         }

@@ -191,9 +191,9 @@ namespace SelveZa.db
             if (value == null) par.Value = DBNull.Value;
             else
                 par.Value = value;
-            // Strings get a fixed size of 500. Image values are forced to the Image SQL type.
-            // Other types are inferred from the value.
-            if (paramType == YtDbType.String) par.Size = 500;
+            // Strings get a size of 500, or their length when longer. Image values are forced to the
+            // Image SQL type. Other types are inferred from the value.
+            if (paramType == YtDbType.String) par.Size = Math.Max(500, Convert.ToString(value).Length);
             if (paramType == YtDbType.Image) par.SqlDbType = SqlDbType.Image;
             return par;
         }
@@ -222,9 +222,8 @@ namespace SelveZa.db
             OleDbParameter par = new OleDbParameter();
             par.ParameterName = paramName;
             par.DbType = paramType;
-            // No null-to-DBNull mapping is done in this class. A null value is handed to OleDb as
-            // is.
-            par.Value = value;
+            // A null value is handed to OleDb as DBNull.
+            par.Value = value ?? DBNull.Value;
             return par;
         }
 
@@ -232,14 +231,14 @@ namespace SelveZa.db
         {
             OleDbParameter par = new OleDbParameter();
             par.ParameterName = paramName;
-            par.Value = value;
+            par.Value = value ?? DBNull.Value;
             return par;
         }
 
         public IDataParameter CreateParameter(object value)
         {
             OleDbParameter par = new OleDbParameter();
-            par.Value = value;
+            par.Value = value ?? DBNull.Value;
             return par;
         }
 
@@ -1175,6 +1174,10 @@ namespace SelveZa.db
             get
             {
                 string str = this.Sql;
+                // A closing " ORDER BY" (not one inside brackets) is dropped, as SQL Server takes no
+                // ORDER BY in an aggregate query.
+                int o = str.ToUpper().LastIndexOf(" ORDER BY ");
+                if (o > -1 && str.Substring(o).Split('(').Length == str.Substring(o).Split(')').Length) str = str.Substring(0, o) + " ";
                 // Everything from the first " FROM" onward is kept, so the built SQL must contain
                 // " FROM" with a leading space. If it does not, IndexOf returns -1 and Substring
                 // throws. A FROM inside a sub-select in the column list would be taken as the cut

@@ -179,6 +179,7 @@ namespace SelveZa.db
         public TableDao setAppkey(String appkey)
         {
             Appkey = appkey;
+            dao = null;
             initDao();
             return this;
         }
@@ -364,7 +365,7 @@ namespace SelveZa.db
         /// 保存
         /// </summary>
         /// <returns></returns>
-        public int update(String w)
+        public int update(String w, params Object[] param)
         {
             int t=-1;
             w = w.Trim();
@@ -379,7 +380,7 @@ namespace SelveZa.db
                     continue;
                 dao.addParam(ke, pas[ke]);
             }
-            t = dao.Update(tableName, w);
+            t = dao.Update(tableName, w, param);
             QEnd();
             return t;
         }
@@ -528,7 +529,7 @@ namespace SelveZa.db
         /// </summary>
         /// <param name="w"></param>
         /// <returns></returns>
-        public Boolean del(string w)
+        public Boolean del(string w, params Object[] param)
         {
             if (w == null || w.Trim().Length == 0)
                 return false;
@@ -542,7 +543,7 @@ namespace SelveZa.db
                     }
                     else
                     {
-                        w = sqlH+w;
+                        w = sqlH + " " + w;
                     }
                 }
                 int t = -1;
@@ -554,7 +555,7 @@ namespace SelveZa.db
                         dao.addParam(ke, pas[ke]);
                     }
                 }
-                t = dao.ExecuteNonQuery(w);
+                t = dao.ExecuteNonQuery(w, param);
                 QEnd();
                 if (t > 0)
                     return true;

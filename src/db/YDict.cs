@@ -26,7 +26,7 @@ namespace SelveZa.db
                 foreach (string a in s)
                 {
                     id = a.IndexOf('=');
-                    param[a.Substring(0, id)] = a.Substring(id + 1);
+                    if (id > -1) param[a.Substring(0, id)] = a.Substring(id + 1);
                 }
             }
         }
@@ -152,7 +152,7 @@ namespace SelveZa.db
             if (v == null || String.IsNullOrEmpty(v.ToString()))
                 return false;
             else
-                return "1".Equals(v.ToString()) || "true".Equals(v.ToString());
+                return "1".Equals(v.ToString()) || "true".Equals(v.ToString(), StringComparison.OrdinalIgnoreCase);
         }
 
         /// <summary>

@@ -266,7 +266,7 @@ namespace SelveZa.orm
             }
             if (info.Fileds[0].Property.PropertyType.ToString().IndexOf("String") > 0)
             {
-                r = dao.update(info.Table.Key + "='" + info.Fileds[0].Property.GetValue(obj, null) + "'");
+                r = dao.update(info.Table.Key + "=?", info.Fileds[0].Property.GetValue(obj, null));
                 return r;
             }
             else
@@ -283,7 +283,7 @@ namespace SelveZa.orm
         public static bool del(TableDao dao, TableObjInfo info, object obj)
         {
             dao.clearParam();
-            return dao.del(info.Table.Key + "=" + info.Fileds[0].Property.GetValue(obj, null));
+            return dao.del(info.Table.Key + "=?", info.Fileds[0].Property.GetValue(obj, null));
         }
        
         public static DataTable find(TableDao dao, TableObjInfo info,string w, int startRow, int maxRow)

@@ -30,6 +30,13 @@ namespace SelveZa.Tests
         public string name { get; set; }
     }
 
+    [ATable("T_LITE_TXT", Key = "code", IsAdd = false)]
+    public class LiteTxt
+    {
+        public string code { get; set; }
+        public string name { get; set; }
+    }
+
     /// <summary>SQLiteDB naming its parameters with ':', as OraSqlDB does.</summary>
     public class ColonSQLiteDB : SQLiteDB, IDataBase
     {
@@ -153,6 +160,23 @@ namespace SelveZa.Tests
         }
 
         [Fact]
+        public void TableDao_TextKeysWhereConditionsAndAnotherConnection()
+        {
+            Lite("T_LITE_TXT", "code text primary key, name text").Dispose();
+            ObjDao<LiteTxt> od = new ObjDao<LiteTxt>(new Dao("SqliteDb"));
+            LiteTxt o = new LiteTxt { code = "O'Neil", name = "a" };
+            od.save(o);
+            od.save(new LiteTxt { code = "b", name = "b" });
+            o.name = "c";
+            Assert.Equal(1, od.update(o));
+            Assert.Equal("c", od.Get("code=?", new object[] { "O'Neil" }).name);
+            Assert.True(od.del(o));
+            Assert.True(new TableDao("T_LITE_TXT") { Dao = new Dao("SqliteDb") }.del("where code='b'"));
+            Assert.Empty(od.Find(""));
+            Assert.Equal(DabaType.Sqlite, TableDao.getTempDao("SqliteDb").Db.DbType);
+        }
+
+        [Fact]
         public void ObjDao_FindWithParametersTakesTheConditionsOtherFindsTake()
         {
             string code = Guid.NewGuid().ToString();
@@ -210,6 +234,18 @@ namespace SelveZa.Tests
                 Assert.Equal("[{\"id\":1,\"code\":\"01\",\"qty\":3},{\"id\":2,\"code\":\"02\",\"qty\":9},{\"id\":3,\"code\":\"0101\",\"qty\":5}]", JsonTool.ListJSObjectToJson(rows));
                 Assert.Equal("[{\"ok\":true}]", JsonTool.ListJSObjectToJson(new List<JSObject> { Js("ok", true) }));
                 Assert.Equal("02", js.Get("qty>?", 8)["code"]);
+            }
+        }
+
+        [Fact]
+        public void JsDao_SavesAFieldWhoseNameIsPartOfTheKey()
+        {
+            using (Dao dao = Lite("T_LITE_JSK", "userid integer, id integer"))
+            {
+                JsDao js = dao.JsDao().tab("T_LITE_JSK").key("userid");
+                js.Add(Js("userid", 5, "id", 7));
+                js.Update(Js("userid", 5, "id", 8));
+                Assert.Equal(8L, dao.Es("select id from T_LITE_JSK where userid=5"));
             }
         }
 

@@ -87,6 +87,37 @@ namespace SelveZa.Tests
             }
         }
 
+        [Fact]
+        public void Dao_ProcedureTakesTextLongerThan500()
+        {
+            using (Dao dao = new Dao("DbDefault"))
+            {
+                string s = new string('x', 600);
+                dao.En("drop procedure if exists T_DAO4_L");
+                dao.En("create procedure T_DAO4_L(in a text, out b int) begin set b = char_length(a); end");
+                ProParam o = new ProParam(null, YtDbType.Object, ParameterDirection.Output) { Name = "@b" };
+                Assert.Equal(0, dao.ExeProcedure("T_DAO4_L", new ProParam(s) { Name = "@a" }, o));
+                Assert.Equal(600, Convert.ToInt32(o.Value));
+                Assert.Equal(600, ((IDbDataParameter)new MsSqlDB().CreateParameter((object)s, YtDbType.String)).Size);
+            }
+        }
+
+        [Fact]
+        public void YSqlStr_CountLeavesOutTheClosingOrder()
+        {
+            YSqlStr ys = new YSqlStr().Add("select id from T_DAO4 where id in (select id from T_DAO4 order by n) and n>?", 0).Add("order by isnull(code), id");
+            Assert.Equal("select count(1) as cn  from T_DAO4 where id in (select id from T_DAO4 order by n) and n>? ", ys.CountSql);
+        }
+
+        [Fact]
+        public void YDict_ReadsQueryTextAndBooleanValues()
+        {
+            YDict d = new YDict("a=1&b&");
+            d["t"] = true;
+            Assert.Equal(new object[] { "a", "t" }, d.Keys.ToArray());
+            Assert.True(d.GetBool("a") && d.GetBool("t"));
+        }
+
         [Theory, InlineData("DbDefault"), InlineData("SqliteDb")]
         public void Dao_CommandsRunAfterSubmitAndRollback(string conn)
         {
