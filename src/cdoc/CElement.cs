@@ -46,16 +46,21 @@ namespace SelveZa.cdoc
             if (string.IsNullOrEmpty(doStr))
                 return;
             doStr = doStr.Trim();
+            // A closing bracket as the first line ends an empty list, and the element stays empty.
+            if (string.Equals("】", doStr))
+                return;
             lis = new List<string>();
             // Properties on a line are split on the full-width comma, not the ASCII one.
             string[] ss = doStr.Split(CDoc.FG);
             if (ss != null && ss.Length >0)
             {
               
-                // Only the first segment can carry the type header; the remaining segments become
-                // the pending property queue.
+                // Only the first segment can carry the type header; any other first segment and the
+                // remaining segments become the pending property queue.
                 if (ss[0].StartsWith("类型是") || ss[0].StartsWith("创建"))
                     this["类型"] = ss[0].Replace("类型是", "").Replace("创建是", "").Replace("创建", "");
+                else
+                    lis.Add(ss[0]);
 
                 for (int i = 1; i < ss.Length; i++)
                 {

@@ -33,10 +33,11 @@ namespace SelveZa.flow
                         orm.action.Param[xx[0].Trim()] = getParanm(d,orm, run, xx[1].Trim());
                     }
                 }
-                else
+                else if (orm.action != null)
                 {
-                    // Any other entry names an action class, run with the current parameters. Its
-                    // return value is stored under "<entry>.rs".
+                    // Any other entry names an action class, run with the caller action's parameters
+                    // (with no action, it is skipped like an assignment). Its return value is stored
+                    // under "<entry>.rs".
                     string tmpClassName = null;
                     if (orm.action.Param.ContainsKey("ClassName"))
                     {

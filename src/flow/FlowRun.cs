@@ -146,7 +146,7 @@ namespace SelveZa.flow
         public List<FLine> getToLine()
         {
             FlowDataRunNode node = GetRunNode();
-            return GetLineByForm(node.Tid);
+            return node == null ? new List<FLine>() : GetLineByForm(node.Tid);
         }
 
         /// <summary>

@@ -40,7 +40,7 @@ namespace SelveZa.log
 		/// ◊™ªªŒ™00õ.mm.ss.hhhh       tœ˚œ¢
 		/// </summary>
 		/// <returns></returns>
-        public string ToString()
+        public override string ToString()
         {
             // Invariant-culture date, tab, text, newline. NLog uses this string's length to
             // estimate file size.

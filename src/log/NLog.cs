@@ -224,20 +224,29 @@ namespace SelveZa.log
                         // runs while the queue lock is held, so callers that enqueue wait for it.
                         if (msg != null && msg.type == MsgLevel.DxUP)
                         {
-                            SelveZa.valdevel.orm.DxSendUp up = new SelveZa.valdevel.orm.DxSendUp();
-                            // text holds "classname,dbconn" as built by DxUpWrite, so the class
-                            // name must contain no comma.
-                            up.DbConn = msg.text.Split(',')[1];
-                            up.UClassName = msg.text.Split(',')[0];
-                            up.tel = msg.Tel;
-                            up.UParam = msg.Temp;
-                            up.Status = 1;
-                            up.sendDate = DateTime.Now;
-                            // OrgCode was formatted from an int in DxUpWrite, so this parse
-                            // round-trips.
-                            up.OrgCode = int.Parse(msg.OrgCode);
-                            if (dao == null) dao = new SelveZa.db.OrmDao("DbDefault");
-                            dao.Add(up);
+                            try
+                            {
+                                SelveZa.valdevel.orm.DxSendUp up = new SelveZa.valdevel.orm.DxSendUp();
+                                // text holds "classname,dbconn" as built by DxUpWrite, so the class
+                                // name must contain no comma.
+                                up.DbConn = msg.text.Split(',')[1];
+                                up.UClassName = msg.text.Split(',')[0];
+                                up.tel = msg.Tel;
+                                up.UParam = msg.Temp;
+                                up.Status = 1;
+                                up.sendDate = DateTime.Now;
+                                // OrgCode was formatted from an int in DxUpWrite, so this parse
+                                // round-trips.
+                                up.OrgCode = int.Parse(msg.OrgCode);
+                                if (dao == null) dao = new SelveZa.db.OrmDao("DbDefault");
+                                dao.Add(up);
+                            }
+                            catch (Exception ex)
+                            {
+                                // A failed record goes to the console, like a failed file write,
+                                // and the worker goes on with the queue.
+                                Console.Out.Write(ex);
+                            }
                         }
                         else if (msg != null)
                         {
@@ -247,13 +256,14 @@ namespace SelveZa.log
 				}
 				else
 				{
-					// While running, an empty queue is polled every 5 ms. Once Dispose clears
-					// _state, the open file is closed instead.
+					// An empty queue is polled every 5 ms. Once Dispose clears _state, the open
+					// file is closed first.
 					if (_state)
 					{ Thread.Sleep(5); }
 					else
 					{
 						FileClose();
+						Thread.Sleep(5);
 					}
 				}
 			}
@@ -302,6 +312,7 @@ namespace SelveZa.log
 					break;
 			}
 
+			_currentFileName = _fileNamePrefix + str.Trim();
 			if (File.Exists(Path.Combine(LogDirectory, _currentFileName)))
 			{
 				_fileSize = new FileInfo(Path.Combine(LogDirectory, _currentFileName)).Length;
@@ -310,7 +321,6 @@ namespace SelveZa.log
 			{
 				_fileSize = 0;
 			}
-			_currentFileName = _fileNamePrefix + str.Trim();
             if (Directory.Exists(LogDirectory))
             {
                 string[] files = Directory.GetFiles(LogDirectory);

@@ -16,6 +16,11 @@ namespace SelveZa.sysorm
         private string path;
         private ProgressBar progressBar1;
 
+        /// <summary>
+        /// The last archive's failure, or null when every archive was unpacked.
+        /// </summary>
+        public Exception Error { get; private set; }
+
         public InitAlert(List<string> fs, string path)
         {
             this.path = path;
@@ -45,8 +50,9 @@ namespace SelveZa.sysorm
                     // Lets queued window messages run so the bar can repaint between archives.
                     Application.DoEvents();
                 }
-                catch
+                catch (Exception ex)
                 {
+                    this.Error = ex;
                 }
             }
             this.Close();

@@ -488,6 +488,7 @@ namespace SelveZa.util
                 //解压方法
                 sysorm.InitAlert startalert = new sysorm.InitAlert(Cozips,arpath);
                 startalert.ShowDialog();
+                if (startalert.Error != null) throw startalert.Error;
             }
 
                 string spath = Application.StartupPath + "\\" + dir + "\\" + exename;

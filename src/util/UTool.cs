@@ -171,23 +171,21 @@ namespace SelveZa.util
             return System.Web.HttpContext.Current.Request.MapPath(p);
         }
 
+        // Shared by both Random overloads, so calls within one clock tick still differ.
+        static readonly Random random = new Random();
         /// <summary>
         /// 获取4位随机数
         /// </summary>
         public static int Random()
         {
-            Random random = new Random((int)DateTime.Now.Ticks);
-            int num = random.Next(1000, 9999);
-            return num;
+            lock (random) return random.Next(1000, 9999);
         }
         /// <summary>
         /// 获取n至m的 随机数
         /// </summary>
         public static int Random(int strat, int end)
         {
-            Random random = new Random((int)DateTime.Now.Ticks);
-            int num = random.Next(strat, end + 1);
-            return num;
+            lock (random) return random.Next(strat, end + 1);
         }
         /// <summary>
         /// 获取n至m的数组的 随机数

@@ -312,9 +312,9 @@ namespace SelveZa.util
                 // in the file name gives a bogus type. Lowercasing it lets ".JPG" match the list.
                 FileType = fpath.Substring(fpath.LastIndexOf(".")).ToLower();
             }
-            // The download name is everything after the first backslash, which still includes
-            // later folders; for "C:\x\a.txt" it is "x\a.txt".
-            string TitleName = fpath.Substring(fpath.IndexOf("\\") + 1);
+            // The download name is the file name after the last folder separator; for
+            // "C:\x\a.txt" it is "a.txt".
+            string TitleName = fpath.Substring(fpath.LastIndexOfAny(new[] { '\\', '/' }) + 1);
 
             // A substring test against the comma-joined list, so ".jp" or ".pn" also match.
             if (ImgType.Contains(FileType))
@@ -592,10 +592,10 @@ namespace SelveZa.util
                 string filepath = WebTool.GetMapPath(picurl);
                 try
                 {
-                    // Only files whose URL starts with startstr are deleted, compared
-                    // case-insensitively; a null startstr throws here and the empty catch swallows
-                    // it, so nothing is deleted.
-                    if (picurl.ToLower().StartsWith(startstr.ToLower()) && File.Exists(filepath))
+                    // Only files whose URL starts with startstr, compared case-insensitively, and
+                    // whose path stays inside startstr's folder are deleted; a null startstr
+                    // throws here and the empty catch swallows it, so nothing is deleted.
+                    if (picurl.ToLower().StartsWith(startstr.ToLower()) && Path.GetFullPath(filepath).StartsWith(Path.GetFullPath(WebTool.GetMapPath(startstr)), StringComparison.OrdinalIgnoreCase) && File.Exists(filepath))
                     {
                         File.Delete(filepath);
                     }

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Data;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -9,6 +10,7 @@ using System.Threading;
 using Newtonsoft.Json.Linq;
 using SelveZa.cache;
 using SelveZa.cdoc;
+using SelveZa.db;
 using SelveZa.json;
 using SelveZa.log;
 using SelveZa.util;
@@ -56,6 +58,57 @@ namespace SelveZa.Tests
                 n.CurrentMsgType = MsgLevel.Error;
                 n.logFileSplit = LogFileSplit.Hour;
                 n.MaxFileSize = 2;
+            }
+        }
+
+        [Fact]
+        public void Log_SizeSplitMeasuresTheNewFileAndMsgFormats()
+        {
+            NLog n = NLog.Instance;
+            n.CurrentMsgType = MsgLevel.Infor;
+            n.logFileSplit = LogFileSplit.Sizely;
+            n.MaxFileSize = 1;
+            try
+            {
+                Log.WriteLogs(new string('x', 1100000), "I28");
+                Log.WriteLogs("i28-s1", "I28");
+                Logged("i28-s1");
+                Log.WriteLogs("i28-s2", "I28");
+                Assert.Contains("i28-s1", Logged("i28-s2"));
+            }
+            finally
+            {
+                n.CurrentMsgType = MsgLevel.Error;
+                n.logFileSplit = LogFileSplit.Hour;
+                n.MaxFileSize = 2;
+            }
+            object m = new Msg(new DateTime(2024, 1, 2, 3, 4, 5), "t", MsgLevel.Error);
+            Assert.Equal("01/02/2024 03:04:05\tt\n", string.Format("{0}", m));
+        }
+
+        [Fact]
+        public void Log_WorkerOutlivesALostDatabaseAndIdlesAfterDispose()
+        {
+            NLog n = NLog.Instance;
+            OrmDao d = new OrmDao("DbDefault");
+            object id = d.getDao().Es("select connection_id()");
+            typeof(NLog).GetField("dao", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(n, d);
+            using (Dao k = new Dao("DbDefault")) k.En("kill ?", id);
+            n.DxUpWrite("13900000028", 1, "p", "SelveZa.Tests.I28", "DbDefault");
+            Log.WriteLogs("i28-after", "I28", MsgLevel.Error);
+            Assert.Contains("i28-after", Logged("i28-after"));
+
+            n.Dispose();
+            try
+            {
+                Thread.Sleep(200);
+                TimeSpan cpu = Process.GetCurrentProcess().TotalProcessorTime;
+                Thread.Sleep(1000);
+                Assert.InRange((Process.GetCurrentProcess().TotalProcessorTime - cpu).TotalMilliseconds, 0, 300);
+            }
+            finally
+            {
+                typeof(NLog).GetField("_state", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(n, true);
             }
         }
     }
@@ -115,6 +168,9 @@ namespace SelveZa.Tests
             List<CElement> f = (List<CElement>)e["字段"];
             Assert.Equal(new object[] { "文本", "年龄", false }, new[] { f[0]["类型"], f[1]["名称"], f[1]["排序"] });
             Assert.Equal(new List<string> { "甲", "乙" }, e["选项列"]);
+            e = CDoc.parse("类型是表单\n字段组是【\n名称是姓名，类型是文本\n】\n空组是【\n】\n名称是用户");
+            f = (List<CElement>)e["字段"];
+            Assert.Equal(new object[] { "姓名", "文本", 0, "用户" }, new[] { f[0]["名称"], f[0]["类型"], ((List<CElement>)e["空"]).Count, e["名称"] });
         }
     }
 }

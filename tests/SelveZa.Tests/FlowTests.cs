@@ -40,6 +40,14 @@ namespace SelveZa.Tests
             return r.Next(n, line) + "|" + Param["ClassName"] + "|" + Param.Get("SelveZa.Tests.I10BillAction.Done.rs");
         }
         public string Done() { return Param["memo"] + "!"; }
+        public string NextAlone(string fdid, string line)
+        {
+            using (OrmDao o = new OrmDao("DbDefault"))
+            {
+                FlowRun r = new FlowRun(o, C, FlowDataAction.GetFlow(o, fdid), new YDict(new Dictionary<string, object> { { "score", 8 } }));
+                return r.Next(r.GetRunNode(), line);
+            }
+        }
         public string Lists()
         {
             return string.Join(",", new FlowRun(ormDao).GetRunData(C, null, Param.GetStr("key")).Select(r => r.FName + r.RName))
@@ -153,6 +161,7 @@ namespace SelveZa.Tests
             Assert.Equal("l3同意,l4不通过", a.On(A, "Lines", "fdid", fdid));
             using (OrmDao v = new OrmDao("VISDB")) Assert.Equal(fdid, FlowDataAction.GetRunNodeByNid(v, n.Nid).FDid);
             Assert.Null(As("i10user2").On(A, "Step", "fdid", fdid));
+            Assert.Equal("", As("i10user2").On(A, "Lines", "fdid", fdid));
         }
 
         [Fact]
@@ -171,6 +180,14 @@ namespace SelveZa.Tests
             fdid = Started(As("i10user2"), 4, 5000);
             Assert.Equal("begin|" + A + "|", a.On(A, "Next", "fdid", fdid, "line", "l3", "res", "好"));
             Assert.Equal("0|910102", Bill(4));
+        }
+
+        [Fact]
+        public void Next_WithNoCallerActionEndsTheFlowWithoutItsEventAction()
+        {
+            string fdid = Started(As("i10user2"), 7, 500);
+            Assert.Equal(fdid, As("i10user1").On(A, "NextAlone", "fdid", fdid, "line", "l3"));
+            Assert.Equal("n2:6,0;n3:6,0;n4:6,8", Row("select group_concat(concat(Tid,':',MStatus,',',FInt2) order by Nid separator ';') from SYS_Valdevel_Flow_Data_Run where FDid=?", fdid));
         }
 
         [Fact]

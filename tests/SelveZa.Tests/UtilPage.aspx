@@ -16,7 +16,8 @@ switch (Request.QueryString["t"])
         Response.Write(string.Join("|", YFileLocal.FileExists("/t_util/f/a.txt"), YFileLocal.GetFileSize("/t_util/f/a.txt"),
             YFileLocal.MoveDirectory("/t_util/f", "/t_util/g"), YFileLocal.FileExists("/t_util/g/a.txt")));
         YFileLocal.DeleteContentPic("<IMG src='/t_util/g/p.png'><img src=\"/other/p.png\">", "/t_util/");
-        Response.Write("|" + YFileLocal.FileExists("/t_util/g/p.png") + "|" + YFileLocal.DeleteDirectory("/t_util/g"));
+        YFileLocal.DeleteContentPic("<img src='/t_util/g/../gk.png'>", "/t_util/g/");
+        Response.Write("|" + YFileLocal.FileExists("/t_util/g/p.png") + "|" + YFileLocal.FileExists("/t_util/gk.png") + "|" + YFileLocal.DeleteDirectory("/t_util/g"));
         break;
     case "zip":
         YFileLocal.WebOutFile(Context, Encoding.Default.GetBytes(StringZip.JiaMi("压缩的字节")), false, true);

@@ -200,7 +200,8 @@ namespace SelveZa.Tests
             Directory.CreateDirectory(WebDir + "/f");
             File.WriteAllBytes(WebDir + "/f/a.txt", new byte[2048]);
             File.WriteAllBytes(WebDir + "/f/p.png", new byte[1]);
-            Assert.Equal("True|2|True|True|False|True", Text(Page("t=path")));
+            File.WriteAllBytes(WebDir + "/gk.png", new byte[1]);
+            Assert.Equal("True|2|True|True|False|True|True", Text(Page("t=path")));
             Assert.False(Directory.Exists(WebDir + "/g"));
             using (HttpWebResponse z = Page("t=zip"))
             {
@@ -217,7 +218,10 @@ namespace SelveZa.Tests
             Directory.CreateDirectory(WebDir + "/up");
             foreach (string f in new[] { "a.jpg", "mall_a.jpg", "b.jpg" }) File.WriteAllBytes(WebDir + "/up/" + f, new byte[] { 1, 2, 3 });
             using (HttpWebResponse r = Page("t=img"))
+            {
                 Assert.StartsWith("image/jpeg", r.ContentType);
+                Assert.Equal("attachment;FileName= b.jpg", r.Headers["Content-Disposition"]);
+            }
             Assert.False(File.Exists(WebDir + "/up/a.jpg") || File.Exists(WebDir + "/up/mall_a.jpg"));
 
             string dir = Scratch("dirs");
@@ -300,12 +304,22 @@ namespace SelveZa.Tests
                 xvfb = Process.Start(new ProcessStartInfo("Xvfb", ":" + n + " -nolisten tcp") { UseShellExecute = false });
                 for (int i = 0; i < 50 && !File.Exists(socket); i++) Thread.Sleep(100);
             }
-            try { using (Process p = Process.Start(si)) Assert.True(p.WaitForExit(60000) && p.ExitCode == 0); }
+            try
+            {
+                using (Process p = Process.Start(si)) Assert.True(p.WaitForExit(60000) && p.ExitCode == 0);
+                Assert.False(File.Exists(client + "/ut_app.zip"));
+                Assert.Equal("server=127.0.0.1", File.ReadAllText(app + "system.ini").Trim());
+                for (int i = 0; i < 100 && !File.Exists(client + "/started"); i++) Thread.Sleep(100);
+                Assert.EndsWith(@"ut_app\run.exe", File.ReadAllText(client + "/started"));
+
+                // An archive that cannot be unpacked: the client learns of it and starts nothing.
+                File.Delete(client + "/started");
+                File.WriteAllText(client + "/ut_bad.zip", "not a zip");
+                using (Process p = Process.Start(si)) Assert.True(p.WaitForExit(60000) && p.ExitCode != 0);
+                Thread.Sleep(1000);
+                Assert.False(File.Exists(client + "/started"));
+            }
             finally { if (xvfb != null) xvfb.Kill(); }
-            Assert.False(File.Exists(client + "/ut_app.zip"));
-            Assert.Equal("server=127.0.0.1", File.ReadAllText(app + "system.ini").Trim());
-            for (int i = 0; i < 100 && !File.Exists(client + "/started"); i++) Thread.Sleep(100);
-            Assert.EndsWith(@"ut_app\run.exe", File.ReadAllText(client + "/started"));
 
             Assert.Throws<EntryPointNotFoundException>(() => SoftReg.RegMonitor("UtApp"));
             Assert.Throws<DllNotFoundException>(() => new MyAdsl().Reconnect());
