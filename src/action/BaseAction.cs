@@ -603,7 +603,7 @@ namespace SelveZa.action
         }
 
         /// <summary>
-        /// 删除导入的Excel文件
+        /// 删除导入的Excel文件（只删.xls/.xlsx文件）
         /// </summary>
         public void deleteExcelFile()
         {
@@ -611,14 +611,15 @@ namespace SelveZa.action
             if (Param.ContainsKey("excelfilepath"))
             {
                 path = Param["excelfilepath"] + "";
-                deleteFile(path);
+                string ext = System.IO.Path.GetExtension(path).ToLower();
+                if (ext == ".xls" || ext == ".xlsx") deleteFile(path);
             }
         }
         /// <summary>
-        /// 删除文件
+        /// 删除文件（供子类调用，不作为请求可调用的方法）
         /// </summary>
         /// <param name="path"></param>
-        public void deleteFile(string path)
+        protected void deleteFile(string path)
         {
             string filepath = MapPath(path);
             if (System.IO.File.Exists(filepath))

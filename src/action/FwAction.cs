@@ -26,6 +26,9 @@ namespace SelveZa.action
         public string coll(string sendUrl, string title, string fwUrl, string refUrl, string keywords, string brotype, string brover, string dycode, string atype, string areacode)
         {
             SelveZa.net.HSvr hs = new SelveZa.net.HSvr();
+            //只发往配置项FwUrl地址的主机
+            string fwbase = SelveZa.util.StringUtil.AppStr("FwUrl");
+            if (string.IsNullOrEmpty(fwbase) || new System.Uri(sendUrl).Host != new System.Uri(fwbase).Host) throw new System.Exception("不允许访问的地址【" + sendUrl + "】");
             hs.setUrl(sendUrl);
             hs.Add("title", title);
             hs.Add("fwUrl", fwUrl);

@@ -38,16 +38,20 @@ namespace SelveZa.action
             SelveZa.net.HSvr hs = new SelveZa.net.HSvr();
             string backv;
             //处理jurl
+            string jbase = "http://203.0.113.10:84/";
             if (jurl.StartsWith("{"))
             {
                 string tvalue = jurl.Substring(0, jurl.IndexOf("}"));
                 tvalue = tvalue.Substring(1);
                 jurl = jurl.Replace("{" + tvalue + "}", SelveZa.util.StringUtil.AppStr(tvalue));
+                if (jurl.StartsWith("http:") || jurl.StartsWith("https:")) jbase = SelveZa.util.StringUtil.AppStr(tvalue);
             }
             if (!jurl.StartsWith("http:") && !jurl.StartsWith("https:"))
             {
                 jurl = "http://203.0.113.10:84/" + jurl;
             }
+            //只访问固定地址或{配置项}地址的主机
+            if (new Uri(jurl).Host != new Uri(jbase).Host) throw new Exception("不允许访问的地址【" + jurl + "】");
             hs.setUrl(jurl);
             if (timeout > 0)
             {

@@ -46,6 +46,8 @@ namespace SelveZa.action
                 if (string.IsNullOrEmpty(osid))
                 {
                     string vcode = "" + SessionManager.Get("CheckCode");
+                    // 验证码只能用一次，不论登录成败
+                    SessionManager.Remove("CheckCode");
 
                     if (string.IsNullOrEmpty(vcode))
                         throw new Exception("获取验证码失败");

@@ -1,5 +1,6 @@
 using System;
 using System.Reflection.Emit;
+using System.Text.RegularExpressions;
 using SelveZa.db;
 using SelveZa.db.util;
 using SelveZa.log;
@@ -196,6 +197,11 @@ namespace SelveZa.action
                     s = s.Substring(0,oid);
                 }
                 string sss = opt.param["flex_wzSelectSQL"];
+                // 条件只由字段、比较符、and/or/not、括号和@参数组成，值经@参数传入
+                string t = sss;
+                while (Regex.IsMatch(t, @"\([^()]*\)")) t = Regex.Replace(t, @"\(([^()]*)\)", " $1 ");
+                if (!Regex.IsMatch(t, @"^\s*(not\s+)?[\w.]+\s*(=|<>|!=|<=|>=|<|>|\s(not\s+)?like\s)\s*@\w+(\s+(and|or)\s+(not\s+)?[\w.]+\s*(=|<>|!=|<=|>=|<|>|\s(not\s+)?like\s)\s*@\w+)*\s*$", RegexOptions.IgnoreCase))
+                    throw new Exception("无效的查询条件【" + sss + "】！");
 
                 if (s.ToLower().IndexOf("where ") > 0)
                 {
@@ -212,6 +218,9 @@ namespace SelveZa.action
                 {
                     s = s.Substring(0, oid);
                 }
+                // 排序只由字段名和asc/desc组成
+                if (!Regex.IsMatch(opt.param["flex_OrdField"], @"^\s*order\s+by\s+[\w.]+(\s+(asc|desc))?(\s*,\s*[\w.]+(\s+(asc|desc))?)*\s*$", RegexOptions.IgnoreCase))
+                    throw new Exception("无效的排序【" + opt.param["flex_OrdField"] + "】！");
                 s = s + " "+ opt.param["flex_OrdField"];
             }
             Log.write("SQL===================", s);

@@ -69,8 +69,9 @@ private bool isRun = true;
                     stream.Write(bArr, 0, size);
                     size = responseStream.Read(bArr, 0, (int)bArr.Length);
                     downLoadSize += size;
-                    // Percentage of Content-Length, e.g. 2621440 of 5242880 bytes gives 50.
-                    int downPercentage = (int)(downLoadSize * 100.0 / totalBytes);
+                    // Percentage of Content-Length, e.g. 2621440 of 5242880 bytes gives 50; 0 while
+                    // the length is unknown (-1, no Content-Length header).
+                    int downPercentage = totalBytes > 0 ? (int)(downLoadSize * 100.0 / totalBytes) : 0;
                     String msg = "已完成:" + downPercentage + "%";
                     msg += (downLoadSize / 1048576.0).ToString("F2") + "M/" + (totalBytes / 1048576.0).ToString("F2") + "M"; ;
                     if (DownHandler != null)
@@ -82,9 +83,9 @@ private bool isRun = true;
                 responseStream.Close();
                 res.Close();
                 req.Abort();
-                // Success is reported only when the byte count equals Content-Length; 101 signals
-                // completion.
-                if (downLoadSize == totalBytes)
+                // Success is reported only when the byte count equals Content-Length, or without a
+                // Content-Length when the body was read to its end; 101 signals completion.
+                if (downLoadSize == totalBytes || (totalBytes < 0 && size <= 0))
                 {
                     if (DownHandler != null) DownHandler(101, "0");
                 }

@@ -73,8 +73,8 @@ namespace SelveZa.net
 
         /// <summary>
         /// Caches session, rights and settings for the logged-in user. Must run before GetParam or
-        /// HaveRight return anything real. Rights and settings are merged into the existing maps,
-        /// never cleared.
+        /// HaveRight return anything real. Rights replace the previous user's; settings are merged
+        /// into the existing map, keyed by organisation.
         /// </summary>
         public static void initLoginInfo(SelveZa.orm.LoginSys sys)
         {
@@ -84,6 +84,7 @@ namespace SelveZa.net
 
             HSvr svrm = new HSvr("SelveZa.action.SysAction.getUserRight", "VISDB");
             List<VRight> rs = svrm.post<List<VRight>>();
+            UserRights.Clear();
             if (rs != null) {
 				foreach (VRight r in rs)
                 {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.IO;
 using SelveZa.action;
 using SelveZa.db;
 using Xunit;
@@ -58,6 +59,23 @@ namespace SelveZa.Tests
             byte[] img = WebFixture.GetBytes("ClassName=SelveZa.action.CheckCodeAction.Img");
             Assert.Equal(new byte[] { 0xFF, 0xD8 }, new[] { img[0], img[1] });
             Assert.Equal(new byte[] { 0xFF, 0xD9 }, new[] { img[img.Length - 2], img[img.Length - 1] });
+        }
+
+        [Fact]
+        public void Page_DeleteExcelFileDeletesOnlyAnExcelFile()
+        {
+            string txt = Path.Combine(WebFixture.Root, "web", "i25_keep.txt"), xls = Path.Combine(WebFixture.Root, "web", "i25_imp.xls");
+            File.WriteAllText(txt, "k");
+            File.WriteAllText(xls, "x");
+            try
+            {
+                WebFixture.Get("ClassName=SelveZa.action.TestAction.deleteExcelFile&excelfilepath=/i25_keep.txt");
+                Assert.Contains("找不到deleteFile方法", WebFixture.Get("ClassName=SelveZa.action.TestAction.deleteFile&path=/i25_keep.txt"));
+                Assert.True(File.Exists(txt));
+                WebFixture.Get("ClassName=SelveZa.action.TestAction.deleteExcelFile&excelfilepath=/i25_imp.xls");
+                Assert.False(File.Exists(xls));
+            }
+            finally { File.Delete(txt); File.Delete(xls); }
         }
 
         [Fact]

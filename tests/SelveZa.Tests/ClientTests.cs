@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -76,11 +77,12 @@ namespace SelveZa.Tests
             seeded = true;
             using (Dao d = new Dao("DbDefault"))
             {
-                d.En("delete from Sys_LoginSession where UserID=?", 912101);
-                d.En("delete from Sys_LoginLog where UserID=?", 912101);
-                d.En("delete from DICTUSER where Userid=?", 912101);
-                d.En("insert into DICTUSER (Userid,Xname,UserName,Tel,Userpwd,Orgcode,Depid,Sid,Ifuse) values (?,?,?,?,?,?,?,?,?)",
-                    912101, "I12用户", "i12user", "13900912101", "-", 912001, 0, 912, 1);
+                d.En("delete from Sys_LoginSession where UserID in (?,?)", 912101, 912102);
+                d.En("delete from Sys_LoginLog where UserID in (?,?)", 912101, 912102);
+                d.En("delete from DICTUSER where Userid in (?,?)", 912101, 912102);
+                foreach (int id in new[] { 912101, 912102 })
+                    d.En("insert into DICTUSER (Userid,Xname,UserName,Tel,Userpwd,Orgcode,Depid,Sid,Ifuse) values (?,?,?,?,?,?,?,?,?)",
+                        id, "I12用户", id == 912101 ? "i12user" : "i12user2", "139009" + (id - 900000), "-", 912001, 0, 912, 1);
             }
             using (Dao v = new Dao("VISDB"))
             {
@@ -93,12 +95,12 @@ namespace SelveZa.Tests
             }
         }
 
-        /// <summary>Logs user 912101 in on the started program through HSvr (LoginAction.LoginByLoginId).</summary>
-        static LoginSys Login()
+        /// <summary>Logs user 912101 (or uid) in on the started program through HSvr (LoginAction.LoginByLoginId).</summary>
+        static LoginSys Login(int uid = 912101)
         {
             string id = Guid.NewGuid().ToString("N");
             using (Dao d = new Dao("DbDefault"))
-                d.En("insert into Sys_LoginSession (SessionCode,UserID,SessionId,Osid) values (?,?,?,?)", id, 912101, id, "i12os");
+                d.En("insert into Sys_LoginSession (SessionCode,UserID,SessionId,Osid) values (?,?,?,?)", id, uid, id, "i12os");
             return new HSvr("SelveZa.action.LoginAction").Add("loginid", id).Add("osid", "i12os").post<LoginSys>("LoginByLoginId");
         }
 
@@ -147,6 +149,9 @@ namespace SelveZa.Tests
             HSvr.setSessionid(null);
             Assert.True(HSvr.HaveRight("i12.have"));
             Assert.False(HSvr.HaveRight("i12.not"));
+            HSvr.initLoginInfo(Login(912102));
+            HSvr.setSessionid(null);
+            Assert.False(HSvr.HaveRight("i12.have")); // the next user has only his own rights
         }
 
         [Fact]
@@ -169,11 +174,45 @@ namespace SelveZa.Tests
                 Assert.Equal("POST /s|x=1+2", YHttpContext.SendRStr(p) + "|" + lp.Body);
                 Assert.Equal("GET /g", YHttpContext.HttpGet(lp.Url + "g"));
                 Assert.Equal("POST /p|a=1", YHttpContext.HttpPost(lp.Url + "p", "a=1") + "|" + lp.Body);
-                Assert.Equal("GET /s?x=1+2", Encoding.UTF8.GetString(((MemoryStream)YHttpContext.DownloadCode(p, null)).ToArray()));
+                Assert.Equal("GET /s?x=1+2", new StreamReader(YHttpContext.DownloadCode(p, null)).ReadToEnd());
                 string f = Path.GetTempFileName();
                 Assert.Equal(f, YHttpContext.Downfile(lp.Url + "d", f));
                 Assert.Equal("GET /d", File.ReadAllText(f));
+                p.Method = "get";
+                p.UrlEnCode = false;
+                p.Params["x"] = "1%202";
+                Assert.Equal("GET /s?x=1%202", YHttpContext.SendRStr(p));
             }
+        }
+
+        /// <summary>Answers one connection with the raw reply and closes it (with reset: drops it).</summary>
+        static string Raw(string reply, bool reset = false)
+        {
+            TcpListener t = new TcpListener(IPAddress.Loopback, 0);
+            t.Start();
+            Task.Run(() =>
+            {
+                using (Socket s = t.AcceptSocket())
+                {
+                    s.Receive(new byte[8192]);
+                    s.Send(Encoding.ASCII.GetBytes(reply));
+                    Thread.Sleep(300);
+                    if (reset) s.LingerState = new LingerOption(true, 0);
+                }
+                t.Stop();
+            });
+            return "http://127.0.0.1:" + ((IPEndPoint)t.LocalEndpoint).Port + "/";
+        }
+
+        [Fact]
+        public void YHttpContext_ConnectionLostInTheBodyIsAFailure()
+        {
+            RequestPackage p = YHttpContext.GetPackage(Raw("HTTP/1.1 200 OK\r\nContent-Length: 100\r\n\r\npart", true), "b");
+            p.Method = "get";
+            p.TimeOut = 5000;
+            Assert.Single(YHttpContext.Send(p));
+            p.RootUrl = Raw("HTTP/1.1 200 OK\r\nContent-Length: 100\r\n\r\npart", true);
+            Assert.Throws<Exception>(() => YHttpContext.SendRStr(p));
         }
 
         [Fact]
@@ -233,6 +272,11 @@ namespace SelveZa.Tests
                 Assert.True(done.Wait(10000));
                 Assert.Equal("GET /f", File.ReadAllText(f));
             }
+            string g = Path.GetTempFileName();
+            List<int> seen = new List<int>();
+            new FileDownCient(Raw("HTTP/1.1 200 OK\r\nConnection: close\r\n\r\nno length")) { DownHandler = (n, m) => seen.Add(n) }.DowFile(g);
+            Assert.Equal("no length", File.ReadAllText(g));
+            Assert.True(seen.Count > 0 && seen.Last() == 101 && seen.All(n => n >= 0), string.Join(",", seen));
         }
 
         [Fact]
@@ -246,6 +290,8 @@ namespace SelveZa.Tests
                 var f = HttpUtility.ParseQueryString(lp.Body);
                 Assert.Equal("T|F|R|K|B|V|D|A|C|" + u.SessionId + "|127.0.0.1|912101|I12用户|13900912101", string.Join("|", f["title"], f["fwUrl"], f["refUrl"],
                     f["keywords"], f["brotype"], f["brover"], f["dycode"], f["atype"], f["areacode"], f["sessionId"], f["addressIp"], f["userid"], f["xname"], f["username"]));
+                // Only the host of the FwUrl setting receives visits.
+                Assert.Contains("不允许访问的地址", WebFixture.Get("ClassName=SelveZa.action.FwAction.coll&title=T&sendUrl=" + Uri.EscapeDataString("http://localhost:" + lp.Port + "/fw2")));
             }
         }
 
@@ -259,6 +305,9 @@ namespace SelveZa.Tests
                     Uri.EscapeDataString("{JavaUrl}:" + lp.Port + "/j")));
                 Assert.Equal("POST /j|v|", lp.Req.HttpMethod + " " + lp.Req.Url.PathAndQuery + "|" + HttpUtility.ParseQueryString(lp.Body)["k"] + "|" +
                     HttpUtility.ParseQueryString(lp.Body)["ClassName"]);
+                // A whole address of another host than the fixed one or the setting's is not called.
+                Assert.Contains("不允许访问的地址", WebFixture.Get("ClassName=SelveZa.action.JavaCallAction.call&timeout=5000&jurl=" + Uri.EscapeDataString(lp.Url + "j2")));
+                Assert.Equal("/j", lp.Req.Url.PathAndQuery);
             }
         }
 
@@ -274,8 +323,8 @@ namespace SelveZa.Tests
             try
             {
                 Task<byte> first = Task.Run(() => { using (Socket s = t.AcceptSocket()) { byte[] b = new byte[1]; s.Receive(b); return b[0]; } });
-                Record.Exception(() => Act.Run("SelveZa.action.JavaCallAction", "call", "jurl", "https://127.0.0.1:" + port + "/j", "timeout", 5000));
-                Assert.Equal(0x16, first.Result); // a TLS handshake with the https host
+                Record.Exception(() => Act.Run("SelveZa.action.JavaCallAction", "call", "jurl", "https://203.0.113.10:84/j", "timeout", 5000));
+                Assert.Equal((byte)'C', first.Result); // CONNECT: a tunnel to the https host, not a POST to the fixed http address
             }
             finally
             {

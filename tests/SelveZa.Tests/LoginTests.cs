@@ -96,11 +96,16 @@ namespace SelveZa.Tests
         public void Login_ChecksImageCodeAndPasswordThenWritesRowsAndSession()
         {
             Browser b = new Browser();
-            b.On("SelveZa.action.CheckCodeAction", "Img");
-            string code = (string)b.Session["CheckCode"];
+            // Each attempt uses up the image code: the next one needs a new image.
+            Func<string> img = () => { b.On("SelveZa.action.CheckCodeAction", "Img"); return (string)b.Session["CheckCode"]; };
+            string code = img();
             Assert.Equal("验证码错误！", Assert.Throws<Exception>(() => b.Run("Login", "username", "i5user1", "password", "i5pw", "vercode", "x" + code)).Message);
+            code = img();
             Assert.Equal("用户名或密码错误！", Assert.Throws<Exception>(() => b.Run("Login", "username", "i5user1", "password", "no", "vercode", code)).Message);
+            Assert.Equal("获取验证码失败", Assert.Throws<Exception>(() => b.Run("Login", "username", "i5user1", "password", "i5pw", "vercode", code)).Message);
+            code = img();
             Assert.Equal("用户名或密码错误！", Assert.Throws<Exception>(() => b.Run("Login", "username", "i5nobody", "password", "i5pw", "vercode", code)).Message);
+            code = img();
             LoginSys u = (LoginSys)b.Run("Login", "username", "i5user1", "password", "i5pw", "vercode", code.ToLower());
             Assert.Equal("905101|i5user1|905002|I5机构|905011|I5部门|i5a|GL|Pwd|" + b.Sid,
                 string.Join("|", u.UserID, u.UserName, u.OrgCode, u.OrgName, u.DeptId, u.DeptName, u.AreaCode, u.OrgType, u.LoginLevel, u.SessionId));

@@ -351,8 +351,15 @@ namespace SelveZa.Tests
                 { "get", Op(run, "ut.get") }, { "del", Op(run, "ut.del", "id", add.OutObj + "") }, { "none", new Operate("ut.get") }
             };
             Operate page = Op(run, "ut.page", "pageSize", "2", "page", "2");
+            // The client's filter and order name fields; its values come as @parameters.
+            Operate sel = Op(run, "ut.page", "flex_wzSelectSQL", "(name=@n1 or name like @n2)", "n1", "a", "n2", "b%", "flex_OrdField", "order by id desc");
+            Assert.Throws<Exception>(() => Op(run, "ut.page", "flex_wzSelectSQL", "qty=1"));
+            run.runEnd();
+            Assert.Throws<Exception>(() => Op(run, "ut.page", "flex_OrdField", "order by id desc limit 1"));
+            run.runEnd();
             run.end();
             Assert.Equal(new object[] { "c" }, ((DataTable)page.OutObj).Rows.Cast<DataRow>().Select(r => r["name"]));
+            Assert.Equal(new object[] { "b", "a" }, ((DataTable)sel.OutObj).Rows.Cast<DataRow>().Select(r => r["name"]));
             Assert.Equal("update", res["update"].Url.OpType);
             Assert.Equal(new[] { "T_UTIL_OPT", "where id=@id" }, res["update"].Url.OpParam);
             string xml = ActionUtil.outOpt(res);

@@ -208,6 +208,7 @@ namespace SelveZa.net.YtHttp.io
                             }
                             _stream.WriteByte((byte)liTemp);
                         }
+                        _stream.Position = 0;
                     }
                 }
             }
@@ -406,6 +407,7 @@ namespace SelveZa.net.YtHttp.io
                     catch (WebException ex)
                     {
                         SelveZa.log.Log.WriteLogs("访问：" + url + "异常：" + ex.Message, "url", SelveZa.log.MsgLevel.Error);
+                        al.Clear();
                         WebResponse wr = ex.Response;
                         if (wr != null)
                         {
@@ -425,6 +427,7 @@ namespace SelveZa.net.YtHttp.io
                     catch (Exception ex)
                     {
                         SelveZa.log.Log.WriteLogs("访问：" + url + "异常：" + ex.Message, "url", SelveZa.log.MsgLevel.Error);
+                        al.Clear();
                         al.Add("发生异常/n/r" + ex.Message);
                     }
             double s1 = (DateTime.Now - dt).TotalMilliseconds;
@@ -461,9 +464,9 @@ namespace SelveZa.net.YtHttp.io
         }
 
         /// <summary>
-        /// Values are URL-encoded but keys are not. Dictionary keys are unique, so the separator is
-        /// skipped only after the last pair. For example, {a:1, b:x y} gives "a=1&amp;b=x+y". A
-        /// null or empty dictionary gives "".
+        /// Values are URL-encoded unless urencode is false; keys are not. Dictionary keys are unique,
+        /// so the separator is skipped only after the last pair. For example, {a:1, b:x y} gives
+        /// "a=1&amp;b=x+y". A null or empty dictionary gives "".
         /// </summary>
         private static string JoinParams(Dictionary<string, string> param, bool urencode)
         {
@@ -474,7 +477,7 @@ namespace SelveZa.net.YtHttp.io
                 foreach (string s in param.Keys)
                 {
                     string tmp = param[s];
-                    sb.AppendFormat("{0}={1}", s, System.Web.HttpUtility.UrlEncode(tmp));
+                    sb.AppendFormat("{0}={1}", s, urencode ? System.Web.HttpUtility.UrlEncode(tmp) : tmp);
                     if (s != last)
                         sb.Append(PARAM_SIGN);
                 }

@@ -81,9 +81,9 @@ namespace SelveZa.net.YtHttp.orm
             }
         }
         /// <summary>
-        /// 设置请求URLEncode启用
+        /// 设置请求URLEncode启用（默认启用，false时参数值按原样发送）
         /// </summary>
-        public bool UrlEnCode = false;
+        public bool UrlEnCode = true;
         /// <summary>
         /// 请求参数
         /// </summary>
