@@ -62,7 +62,7 @@ namespace SelveZa.Tests
         }
 
         [Fact]
-        public void Page_DeleteExcelFileDeletesOnlyAnExcelFile()
+        public void Page_FileActionsReachOnlyExcelOrImageFiles()
         {
             string txt = Path.Combine(WebFixture.Root, "web", "i25_keep.txt"), xls = Path.Combine(WebFixture.Root, "web", "i25_imp.xls");
             File.WriteAllText(txt, "k");
@@ -72,6 +72,7 @@ namespace SelveZa.Tests
                 WebFixture.Get("ClassName=SelveZa.action.TestAction.deleteExcelFile&excelfilepath=/i25_keep.txt");
                 Assert.Contains("找不到deleteFile方法", WebFixture.Get("ClassName=SelveZa.action.TestAction.deleteFile&path=/i25_keep.txt"));
                 Assert.True(File.Exists(txt));
+                Assert.DoesNotContain("Pwd=", WebFixture.Get("ClassName=SelveZa.action.TestAction.OutImagePath&path=/web.config"));
                 WebFixture.Get("ClassName=SelveZa.action.TestAction.deleteExcelFile&excelfilepath=/i25_imp.xls");
                 Assert.False(File.Exists(xls));
             }
