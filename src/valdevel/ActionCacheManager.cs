@@ -44,7 +44,7 @@ namespace SelveZa.valdevel
             using (OrmDao dao = new OrmDao("VISDB"))
             {
                 List<ActionCache> maps = dao.Fd<ActionCache>();
-                if (maps.Count != caches.Count)
+                if (maps.Count != caches.Count || maps.Exists(m => !caches.ContainsKey(m.caction ?? "") || StringUtil.toJson(m) != StringUtil.toJson(caches[m.caction])))
                 {
                     caches.Clear();
                     foreach (ActionCache m in maps)
@@ -69,8 +69,7 @@ namespace SelveZa.valdevel
             {
                 ActionCache ac = caches[key];
 
-                // Wrapped in commas for a substring test; the test also matches a parameter whose
-                // name is part of a longer excluded name.
+                // Wrapped in commas, so a parameter name is looked up as a whole ",name," entry.
                 String noParams = "," + ac.pcparam + ",";
 
                 if (!String.IsNullOrEmpty(ac.cparam))
@@ -117,15 +116,15 @@ namespace SelveZa.valdevel
                 StringBuilder kss = new StringBuilder();
                 foreach (String kk in Request.QueryString.Keys)
                 {
-                    // Values are concatenated without separators and in request order, so
-                    // different parameter splits can give the same hash.
-                    if (kk != null && !noParams.Contains(kk)) kss.Append(Request.QueryString[kk]);
+                    // Each name and value, URL-encoded, in request order, so different parameters
+                    // give different hashes.
+                    if (kk != null && !noParams.Contains("," + kk + ",")) kss.Append(HttpUtility.UrlEncode(kk) + "=" + HttpUtility.UrlEncode(Request.QueryString[kk]) + "&");
                 }
                 if (Request.Form != null)
                 {
                     foreach (String kf in Request.Form.Keys)
                     {
-                        if (kf != null && !noParams.Contains(kf)) kss.Append(Request.Form[kf]);
+                        if (kf != null && !noParams.Contains("," + kf + ",")) kss.Append(HttpUtility.UrlEncode(kf) + "=" + HttpUtility.UrlEncode(Request.Form[kf]) + "&");
                     }
                 }
                 if (ac.isLogin)  //添加用户参数

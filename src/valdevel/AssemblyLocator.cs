@@ -297,22 +297,23 @@ namespace SelveZa.valdevel
                         List<ValdevelClassPro> dps = Orm.Fd<ValdevelClassPro>("*", "dcode=?", dc.dcode);
                         StringBuilder sb = new StringBuilder();
                         string cl = dc.dcode.Replace("_", "");
+                        if (!System.CodeDom.Compiler.CodeGenerator.IsValidLanguageIndependentIdentifier(cl)) throw new Exception("无效的类编码：" + dc.dcode);
                         sb.Append("[OTable(");
                         sb.Append("AutoCreate=true");
                         sb.Append(",TableName=\"valdevel_" + dc.dcode + "\"");
-                        if (!String.IsNullOrEmpty(dc.dname)) sb.Append(",CName=\"" + dc.dname + "\"");
-                        if (!String.IsNullOrEmpty(dc.TextFiled)) sb.Append(",TextFiled=\"" + dc.TextFiled + "\"");
-                        if (!String.IsNullOrEmpty(dc.deftag)) sb.Append(",DelBz=\"" + dc.deftag + "\"");
-                        if (!String.IsNullOrEmpty(dc.dbconn)) sb.Append(",DbConn=\"" + dc.dbconn + "\"");
+                        if (!String.IsNullOrEmpty(dc.dname)) sb.Append("," + ValdevelManager.GetPro("CName", dc.dname));
+                        if (!String.IsNullOrEmpty(dc.TextFiled)) sb.Append("," + ValdevelManager.GetPro("TextFiled", dc.TextFiled));
+                        if (!String.IsNullOrEmpty(dc.deftag)) sb.Append("," + ValdevelManager.GetPro("DelBz", dc.deftag));
+                        if (!String.IsNullOrEmpty(dc.dbconn)) sb.Append("," + ValdevelManager.GetPro("DbConn", dc.dbconn));
 
-                        if (!String.IsNullOrEmpty(dc.treecoinfg)) sb.Append(",TreeConfig=\"" + dc.treecoinfg + "\"");
-                        if (!String.IsNullOrEmpty(dc.porder)) sb.Append(",Order=\"" + dc.porder + "\"");
+                        if (!String.IsNullOrEmpty(dc.treecoinfg)) sb.Append("," + ValdevelManager.GetPro("TreeConfig", dc.treecoinfg));
+                        if (!String.IsNullOrEmpty(dc.porder)) sb.Append("," + ValdevelManager.GetPro("Order", dc.porder));
                         sb.Append(",StatusFiled=\"valdevel_status\"");
                         if (!String.IsNullOrEmpty(dc.statag))
                         {
                             string[] statag = dc.statag.Split('|');
-                            if (!String.IsNullOrEmpty(statag[0])) sb.Append(",AllowEditStatus=\"" + statag[0] + "\"");
-                            if (statag.Length > 1 && !String.IsNullOrEmpty(statag[1])) sb.Append(",AllowDelStatus=\"" + statag[1] + "\"");
+                            if (!String.IsNullOrEmpty(statag[0])) sb.Append("," + ValdevelManager.GetPro("AllowEditStatus", statag[0]));
+                            if (statag.Length > 1 && !String.IsNullOrEmpty(statag[1])) sb.Append("," + ValdevelManager.GetPro("AllowDelStatus", statag[1]));
                         }
 
                         sb.Append(")]");
@@ -324,6 +325,7 @@ namespace SelveZa.valdevel
                             var dbase = dtype.OType;
                             if (!String.IsNullOrEmpty(dp.BaseType)) dbase = dp.BaseType;
                             sj = dbase;
+                            if (new[] { dp.pcode, sj, dp.ValidType }.Any(n => !String.IsNullOrEmpty(n) && !System.CodeDom.Compiler.CodeGenerator.IsValidLanguageIndependentIdentifier(n))) throw new Exception("无效的字段配置：" + dp.pcode);
                             sb.Append("[OField(");
                             sb.Append(ValdevelManager.GetPro("IsNull", dp.isNull)); //isNull
                             sb.Append("," + ValdevelManager.GetPro("IsKey", dp.IsKey)); //isKey

@@ -39,7 +39,7 @@ namespace SelveZa.valdevel
                 vs.Add(handler.Handler(m.Groups[1].Value, m.Groups[2].Success ? m.Groups[2].Value : null));
                 return "that[" + (vs.Count - 1) + "]";
             }).Trim();
-            if (!code.StartsWith("return ") && !code.Contains("var"))
+            if (!code.StartsWith("return ") && !Regex.IsMatch(code, @"\bvar\s"))
                 code = "return " + code;
             return ComplierCode(code, new object[] { vs.ToArray(), data });
         }
@@ -143,8 +143,8 @@ namespace SelveZa.valdevel
                 }
             }
             str = str.Trim();
-            // Adds "return " unless the text already starts with it or contains "var" anywhere.
-            if (!str.StartsWith("return ")&&!str.Contains("var"))
+            // Adds "return " unless the text already starts with it or declares with the word "var".
+            if (!str.StartsWith("return ")&&!Regex.IsMatch(str, @"\bvar\s"))
             {
                 str = "return " + str;
             }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using SelveZa.valdevel.orm;
 using SelveZa.db;
 using SelveZa.log;
@@ -29,15 +30,15 @@ namespace SelveZa.valdevel
                 {
                     using (OrmDao dao = new OrmDao("VISDB"))
                     {
-                        // Both caches are cleared before loading; if the query fails the error is
-                        // swallowed and the filter runs with empty lists until the next reload.
-                        mgcList.Clear();
-                        mgcClist.Clear();
+                        // Both queries run before the caches are cleared, so if one fails the filter
+                        // keeps the lists it had and the error is logged.
                         List<SysMgc> mgcs = dao.Fd<SysMgc>();
-                        foreach (var mgc in mgcs)
-                            mgcList.Add(mgc.cname);
                         //动态接口
                         List<SysMgcFiter> _mgcClist = dao.Fd<SysMgcFiter>();
+                        mgcList.Clear();
+                        mgcClist.Clear();
+                        foreach (var mgc in mgcs)
+                            mgcList.Add(mgc.cname);
                         foreach (var mgc in _mgcClist)
                             mgcClist[mgc.cclass] = mgc;
 
@@ -49,7 +50,10 @@ namespace SelveZa.valdevel
 
 
                 }
-                catch { }
+                catch (Exception e)
+                {
+                    Log.WriteLogs("加载敏感词失败：" + e.Message, "mgc", MsgLevel.Error);
+                }
             }
 
         }
@@ -146,11 +150,10 @@ namespace SelveZa.valdevel
                 bool changed = false;
                 foreach (string mgc in mgcList)
                 {
-                    if (val.ToLower().Contains(mgc.ToLower()))
+                    if (mgc.Length > 0 && val.ToLower().Contains(mgc.ToLower()))
                     {
-                        // The whole value is lowercased before masking, so any original capitals
-                        // in the field are lost once a match is found.
-                        val = val.ToLower().Replace(mgc.ToLower(), "******");
+                        // Only the matched word is masked; the rest keeps its case.
+                        val = Regex.Replace(val, Regex.Escape(mgc), "******", RegexOptions.IgnoreCase);
                         changed = true;
                     }
                 }

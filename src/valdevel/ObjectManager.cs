@@ -364,7 +364,8 @@ namespace SelveZa.valdevel
                             else if (field.Gdt == GetDataType.Link)
                             {
                                 // orm wins over table when both are given. Resolving orm builds
-                                // that type's mapping too, table check included.
+                                // that type's mapping too, table check included, unless orm names
+                                // this type itself (a self join), whose mapping is being built.
                                 if (!string.IsNullOrEmpty(orm) || !string.IsNullOrEmpty(tableName))
                                 {
                                     if (!string.IsNullOrEmpty(cols))
@@ -374,7 +375,7 @@ namespace SelveZa.valdevel
                                     }
                                     if (!string.IsNullOrEmpty(orm))  //有orm
                                     {
-                                        YMemberMappingCollection ot1 = ObjectManager.GetMemberMappings(orm);
+                                        YMemberMappingCollection ot1 = SelveZa.action.TypeFactory.GetType(orm) == objectType ? rt : ObjectManager.GetMemberMappings(orm);
                                         if (ot1 != null)
                                         {
                                             sotherWhere.Append(" left join " + tag + ot1.TableName + ats + " on " + where);
@@ -445,7 +446,7 @@ namespace SelveZa.valdevel
                                     {
                                         string ots = curl.Substring(0, curl.IndexOf(" ")).Trim();
                                         curl = curl.Substring(curl.IndexOf(" "));
-                                        YMemberMappingCollection ot1 = ObjectManager.GetMemberMappings(ots);
+                                        YMemberMappingCollection ot1 = SelveZa.action.TypeFactory.GetType(ots) == objectType ? rt : ObjectManager.GetMemberMappings(ots);
                                         if (ot1 != null)
                                         {
                                             curl = ot1.TableName+" "+curl;
@@ -548,8 +549,9 @@ namespace SelveZa.valdevel
         }
         /// <summary>
         /// Tried in list order; the first one found past position 0 wins, not the rightmost.
-        /// "&lt;&gt;" comes first so "a&lt;&gt;" yields "a" rather than "a&lt;". Matches at
-        /// position 0 are ignored, and -1 means none.
+        /// "&lt;&gt;" comes first so "a&lt;&gt;" yields "a" rather than "a&lt;"; an "=" found
+        /// right after '&gt;', '&lt;' or '!' yields the position of that character, so "a&gt;="
+        /// yields "a". Matches at position 0 are ignored, and -1 means none.
         /// </summary>
         private static string[] opts=new string[]{"<>","=",">","<","like"};
         private static int FindOpt(string tsc)
@@ -559,7 +561,7 @@ namespace SelveZa.valdevel
             foreach(var s in opts)
             {
                 index = ss.LastIndexOf(s);
-                if (index > 0) return index;
+                if (index > 0) return s == "=" && "<>!".IndexOf(ss[index - 1]) > -1 ? index - 1 : index;
             }
             return -1;
         }

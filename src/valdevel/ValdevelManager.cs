@@ -80,6 +80,8 @@ namespace SelveZa.valdevel
             if (!string.IsNullOrEmpty(filed.BaseType))
                otype = filed.BaseType;
             type = otype;
+            if (new[] { filed.FCode, otype, filed.ValidType }.Any(n => !string.IsNullOrEmpty(n) && !System.CodeDom.Compiler.CodeGenerator.IsValidLanguageIndependentIdentifier(n)))
+                throw new Exception("无效的字段配置：" + filed.FCode);
             ormStr.Append("[OField(");
             ormStr.Append(GetPro("IsNull", filed.isNull));
             ormStr.Append("," + GetPro("IsKey", filed.IsKey));
@@ -165,15 +167,15 @@ namespace SelveZa.valdevel
         }
 
         /// <summary>
-        /// Renders " name=value" for an attribute argument: strings are quoted, bools become
-        /// true/false, and other values use ToString().
+        /// Renders " name=value" for an attribute argument: strings are quoted with '\' and '"'
+        /// escaped, bools become true/false, and other values use ToString().
         /// </summary>
         public static string GetPro(string name, object ob)
         {
             StringBuilder sb = new StringBuilder();
             sb.Append(" " + name + "=");
             if (ob is string)
-                return sb.ToString() + "\"" + ob.ToString() + "\"";
+                return sb.ToString() + "\"" + ob.ToString().Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"";
             else if (ob is bool)
             {
                 return sb.ToString() + ((bool)ob ? "true" : "false");
@@ -187,7 +189,7 @@ namespace SelveZa.valdevel
                     sb.Append("new string[]{");
                     foreach (string p in o)
                     {
-                        sb.Append("\"" + p + "\",");
+                        sb.Append("\"" + p.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\",");
                     }
                     sb.Length = sb.Length - 1;
                     sb.Append("}");

@@ -68,11 +68,13 @@ namespace SelveZa.valdevel
             while (isRuning)
             {
                 T dat = default(T);
+                bool has = false;
                 lock (loc)
                 {
                     if (qs.Count > 0)
                     {
                         dat = qs.Dequeue();
+                        has = true;
                     }
                     else
                     {
@@ -87,7 +89,7 @@ namespace SelveZa.valdevel
                         }
                     }
                 }
-                if(dat !=null)
+                if(has && dat !=null)
                 {
                     if (OnRun != null)
                     {

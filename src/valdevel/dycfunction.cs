@@ -12,11 +12,9 @@ namespace SelveZa.valdevel
             /// <param name="runFunction"></param>
             public static void Recursion(RetureBoolHandler runFunction)
             {
-                // Each retry adds a stack frame, so a task that keeps failing ends in a stack
-                // overflow rather than looping forever.
-                if (!runFunction())
+                // Retries in a loop, so any number of them adds no stack frames.
+                while (!runFunction())
                 {
-                    Recursion(runFunction);
                 }
             }
             /// <summary>
@@ -97,10 +95,9 @@ namespace SelveZa.valdevel
                 double bvalue = 0;
                 foreach (var ob in list)
                 {
-                    // The zero check also bumps the rank when a value equals zero, so repeated
-                    // zeros each get a new rank; otherwise equal values share a rank with no gaps.
+                    // The first item starts rank 1; equal values share a rank with no gaps.
                     // Example: 9, 9, 7 gives ranks 1, 1, 2.
-                    if (bvalue == 0 || bvalue != ob.value)
+                    if (pm == 0 || bvalue != ob.value)
                     {
                         pm++;
                     }

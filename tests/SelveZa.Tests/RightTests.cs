@@ -157,6 +157,11 @@ namespace SelveZa.Tests
             Assert.Equal("SelveZa.Tests.LoginProbe服务没有被授权！", Err(() => auth("SelveZa.Tests.LoginProbe", "i6a", "1", null)));
             Assert.Equal("无效的【k】参数", Err(() => auth(I6.Test, "i6a", "2", null)));
             Assert.Equal("没有权限访问！", Err(() => auth(I6.Test, "i6b", "1", null)));
+            // An empty entry, or an entry that is only part of the name, allows nothing.
+            using (Dao v = new Dao("VISDB"))
+                v.En("insert into Sys_Valdevel_SerAuth (ServiceCode,SName,Pwd,ServiceClass,ifQy) values (?,?,?,?,?),(?,?,?,?,?)", "i6c", "I6服务", "i6pwd", I6.Probe + ";", 1, "i6d", "I6服务", "i6pwd", "action.Test", 1);
+            Assert.Equal(I6.Test + "服务没有被授权！", Err(() => auth(I6.Test, "i6c", "1", null)));
+            Assert.Equal(I6.Test + "服务没有被授权！", Err(() => auth(I6.Test, "i6d", "1", null)));
         }
 
         [Fact]
@@ -182,6 +187,15 @@ namespace SelveZa.Tests
             Assert.Equal(true, a.On("SelveZa.action.SysAction", "reloadMgc"));
             Assert.Equal("a ****** ******", a.On(I6.Probe, "Echo", "w", "a I6坏词 " + w));
             Assert.Equal("i6不能含敏感词", Err(() => a.On(I6.Probe, "Free", "w", "i6坏词")));
+            Assert.Equal("Mixed Case ******", a.On(I6.Probe, "Echo", "w", "Mixed Case I6坏词"));
+            // A reload whose query fails keeps the words loaded before.
+            using (Dao v = new Dao("VISDB"))
+            {
+                v.En("rename table SYS_MGC to SYS_MGC_I26");
+                try { Assert.Equal(true, a.On("SelveZa.action.SysAction", "reloadMgc")); }
+                finally { v.En("rename table SYS_MGC_I26 to SYS_MGC"); }
+            }
+            Assert.Equal("a ******", a.On(I6.Probe, "Echo", "w", "a i6坏词"));
         }
 
         [Fact]

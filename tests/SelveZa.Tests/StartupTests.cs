@@ -168,4 +168,25 @@ namespace SelveZa.Tests
             Assert.Equal(hs.Skip(1), hs.Where(left.Contains));
         }
     }
+
+    public class TaskThreadTests
+    {
+        [Fact]
+        public void Workers_OutliveAnErrorAndStopReportsWhenAllEnded()
+        {
+            int calls = 0, inits = 0, stops = 0;
+            SelveZa.valdevel.task.TaskThread a = new SelveZa.valdevel.task.TaskThread(() => { if (Interlocked.Increment(ref calls) == 1) throw new Exception("i26"); }) { sleepTime = 5, MsgHandler = m => { } };
+            SelveZa.valdevel.task.TaskThread b = new SelveZa.valdevel.task.TaskThread(() => { }) { threadNum = 2, sleepTime = 5, MsgHandler = m => { } };
+            b.InitHandler = () => { if (Interlocked.Increment(ref inits) == 1) throw new Exception("i26"); };
+            a.StopHandler = b.StopHandler = () => Interlocked.Increment(ref stops);
+            a.Start();
+            b.Start();
+            Thread.Sleep(300);
+            a.Stop();
+            b.Stop();
+            Thread.Sleep(300);
+            Assert.InRange(calls, 2, int.MaxValue);
+            Assert.Equal(2, stops);
+        }
+    }
 }

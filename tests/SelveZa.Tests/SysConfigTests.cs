@@ -78,6 +78,9 @@ namespace SelveZa.Tests
             Func<int, string> get = org => { SysParam p = (SysParam)Par(pt, "get", "Id", 907001, "OrgCode", org); return p.PValue + "|" + p.Remark; };
             Assert.Equal("mine|备注一;child|备注一;own|备注一;def1|备注一", string.Join(";", new[] { 907002, 907005, 907003, 907001 }.Select(get)));
             Assert.Equal("907999参数未定义！", Err(() => Par(pt, "get", "Id", 907999, "OrgCode", 907001)));
+            Assert.Equal("child|own", ((SysParam)Par(gl, "get", "Id", 907001, "OrgCode", 907005)).PValue + "|" + ((SysParam)Par(yb, "get", "Id", 907001, "OrgCode", 907003)).PValue);
+            Assert.Equal("没有操作权限|没有操作权限|没有操作权限", Err(() => Par(yb, "get", "Id", 907001, "OrgCode", 907002)) + "|"
+                + Err(() => Par(gl, "get", "Id", 907001, "OrgCode", 907004)) + "|" + Err(() => Par(pt, "get", "Id", 907001, "OrgCode", 907004)));
             Func<Browser, int, string> find = (b, org) => string.Join(";", ((List<SysParam>)Par(b, "find", "OrgCode", org)).Where(p => p.Id / 1000 == 907).Select(p => p.Id + "=" + p.PValue));
             Assert.Equal("907001=mine", find(gl, 907001));
             Assert.Equal("907001=mine;907002=12.5", find(pt, 907002));

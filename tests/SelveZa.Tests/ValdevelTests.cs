@@ -29,6 +29,19 @@ namespace SelveZa.Tests
         public int Qty { get; set; }
     }
 
+    /// <summary>A parent-child self join (Link) and child rows read with a two-character operator (Dao).</summary>
+    [OTable(TableName = "T_I26_NODE")]
+    public class I26Node
+    {
+        [OField(IsKey = true)]
+        public int Id { get; set; }
+        public int Pid { get; set; }
+        [OField(Gdt = GetDataType.Link, DataSource = "orm=SelveZa.Tests.I26Node&where=p.Id=a.Pid&cols=p.Pid PPid")]
+        public int PPid { get; set; }
+        [OField(Gdt = GetDataType.Dao, DataSource = "SelveZa.Tests.I9Line where Qty>={Pid}")]
+        public List<I9Line> Lines { get; set; }
+    }
+
     [Collection("web")]
     public class ValdevelTests : HostTest
     {
@@ -64,6 +77,57 @@ namespace SelveZa.Tests
         }
 
         [Fact]
+        public void DynamicClass_QuotesAndBackslashesStayInTheirValues()
+        {
+            SysAction a = new SysAction { IsLogin = true, Param = new YDict("Sid=1"), User = new LoginSys { UserID = 9 } };
+            using (Dao vd = new Dao("VISDB"))
+            {
+                OrmDao vis = new OrmDao(vd, a);
+                vis.Save(new ValdevelClass { dcode = "i26q", dname = "引\"号" });
+                vd.En("delete from SYS_Valdevel_ClassPro where dcode=?", "i26q");
+                vis.Add(new ValdevelClassPro { dcode = "i26q", pcode = "Code", LName = "编码", InputType = "TextBox", isNull = true, IsRepeat = true, RegStr = @"^\d+$", DefValue = "a\"b" });
+                a.removeType("i26q");
+                Type t = ObjectManager.CreateObject("Valdevel.i26q").GetType();
+                OField f = (OField)t.GetField("Code").GetCustomAttributes(typeof(OField), true)[0];
+                Assert.Equal("^\\d+$|a\"b|引\"号", f.RegStr + "|" + f.DefValue + "|" + ((OTable)t.GetCustomAttributes(typeof(OTable), true)[0]).CName);
+            }
+        }
+
+        [Fact]
+        public void Mappings_SelfJoinAndTwoCharacterOperator()
+        {
+            YMemberMappingCollection m = ObjectManager.GetMemberMappings(typeof(I26Node));
+            Assert.Contains("left join T_I26_NODE on p.Id=a.Pid", m.OtherWhere);
+            Assert.Equal(new[] { "Qty" }, m.Childs["Lines"].MyParams);
+        }
+
+        [Fact]
+        public void Function_RetriesInALoopAndRanksTiedZerosAlike()
+        {
+            int n = 0;
+            ValdevelFunction.Recursion(() => ++n == 1000000);
+            Assert.Equal(1000000, n);
+            List<PmjsObj> l = new List<PmjsObj> { new PmjsObj { key = "a", value = 0 }, new PmjsObj { key = "b", value = 0 }, new PmjsObj { key = "c", value = 5 } };
+            Dictionary<string, int> pm = ValdevelFunction.JsPm(l);
+            Assert.Equal("1|2|2", pm["c"] + "|" + pm["a"] + "|" + pm["b"]);
+        }
+
+        [Fact]
+        public void YQueue_OfAValueTypeRunsOnlyAddedItems()
+        {
+            YQueue<int> q = new YQueue<int>();
+            int runs = 0, got = -1;
+            q.OnRun += x => { runs++; got = x; };
+            q.Start();
+            System.Threading.Thread.Sleep(200);
+            Assert.Equal(0, runs);
+            q.Add(7);
+            System.Threading.Thread.Sleep(200);
+            q.Stop();
+            Assert.Equal("1|7", runs + "|" + got);
+        }
+
+        [Fact]
         public void GetPro_WritesAStringArrayOnce()
         {
             Assert.Equal(" Items=new string[]{\"a\",\"b\"}", ValdevelManager.GetPro("Items", new[] { "a", "b" }));
@@ -78,6 +142,7 @@ namespace SelveZa.Tests
             Assert.False(RightManager.HaveBdsRight(orm, "{param.x}!='a'"));
             EvalHandler h = new EvalHandler { Handler = (n, p) => n == "d" ? (object)p.Length : null };
             Assert.Equal(true, Eval.Run("{d.Amount}>5 && data=='r'", h, "r"));
+            Assert.True(Eval.EvalBool("{param.variety}=='b'", new OrmDao((Dao)null, new SysAction { Param = new YDict("variety=b") }), null));
             Exception e = Assert.Throws<Exception>(() => Eval.EvalBool("{param.x}==", orm, null));
             Assert.StartsWith("编译出错！", e.Message);
         }
@@ -113,7 +178,7 @@ namespace SelveZa.Tests
         {
             using (OrmDao vis = new OrmDao("VISDB"))
             {
-                vis.getDao().En("delete from SYS_Action_Cache where cparam=?", "i19,1");
+                vis.getDao().En("delete from SYS_Action_Cache where cparam like ?", "i19,%");
                 UtilTests.Page("t=acache").Close();
                 vis.Add(new ActionCache { caction = "SelveZa.action.ItemAction.list", cparam = "i19,1", gqm = 5 });
                 vis.Add(new ActionCache { caction = "SelveZa.action.SysAction.Print", cparam = "i19,1", gqm = 5 });
@@ -138,6 +203,21 @@ namespace SelveZa.Tests
             Assert.Contains("乙", list("1"));
             Assert.Contains("没有操作的权限", WebFixture.Get("ClassName=SelveZa.action.SysAction.Print&i19=1" + r));
             Assert.Contains("AssemblysCount:", WebFixture.LoggedIn("ClassName=SelveZa.action.SysAction.Print&i19=1" + r));
+
+            // An edited rule (same number of rows) applies after the reload; the key holds each
+            // parameter's name and value unless the name is excluded as a whole.
+            using (OrmDao vis = new OrmDao("VISDB"))
+                vis.getDao().En("update SYS_Action_Cache set cparam=?, pcparam=? where caction=?", "i19,2", "ItemStrX", "SelveZa.action.ItemAction.list");
+            UtilTests.Page("t=acache").Close();
+            Assert.Contains("乙", list("2"));
+            using (Dao d = new Dao("DbDefault")) d.En("update DictArea set NAME=? where CODE=?", "丙", "i19a");
+            Assert.Contains("乙", list("2"));
+            string r2 = "&r=" + DateTime.Now.Ticks;
+            Func<string, string> lit = q => WebFixture.Get("ClassName=SelveZa.action.ItemAction.list&i19=2" + r2 + q);
+            Assert.Contains("甲", lit("&ItemStr=" + Uri.EscapeDataString("1,甲")));
+            Assert.DoesNotContain("甲", lit("&ItemStr=" + Uri.EscapeDataString("1,乙")));
+            Assert.Contains("甲", lit("&a=&ItemStr=" + Uri.EscapeDataString("1,甲;2,乙")));
+            Assert.DoesNotContain("甲", lit("&a=" + Uri.EscapeDataString("1,甲;") + "&ItemStr=" + Uri.EscapeDataString("2,乙")));
         }
     }
 }

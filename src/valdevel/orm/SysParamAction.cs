@@ -61,6 +61,10 @@ namespace SelveZa.valdevel.orm
         /// <param name="OrgCode">机构编码</param>
         public SysParam get(int Id, int OrgCode)
         {
+            if (User.OrgType == SysOrgType.YB && OrgCode != User.OrgCode
+                || User.OrgType == SysOrgType.GL && OrgCode != User.OrgCode && SysConfigManage.GetPOrgCode(OrgCode) != User.OrgCode
+                || User.OrgType == SysOrgType.PT && !ormDao.orm("$base.DEPARTMENT").Exits("sid=? and orgcode=?", SysConfigManage.CurrSid, OrgCode))
+                throw new Exception("没有操作权限");
             SysParamSet pset = ormDao.Get<SysParamSet>(Id);
             if (pset == null)
             {
@@ -140,7 +144,7 @@ namespace SelveZa.valdevel.orm
                         dic[pa.Id] = pa;
                     }
                 }
-                pas.Clear();
+                pas = new List<SysParam>();
                 List<SysParamSet> pasets = ormDao.Fd<SysParamSet>("*", strsql.Sql, strsql.Param);
                 if (pasets != null)
                 {

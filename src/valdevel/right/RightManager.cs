@@ -433,7 +433,7 @@ namespace SelveZa.valdevel.right
                 info.ClassName = classname;
                 foreach (var s in lst)
                 {
-                    if (classname.Contains(s))
+                    if (s.Length > 0 && (classname == s || classname.StartsWith(s + ".")))
                     {
                         f = true;
                         break;

@@ -82,7 +82,14 @@ namespace SelveZa.valdevel.task
         private void Logque_OnRun(TaskInfoLog tl)
         {
             tl.Lid = Guid.NewGuid().ToString();
-            LogDao.Add(tl);
+            try
+            {
+                LogDao.Add(tl);
+            }
+            catch (Exception e)
+            {
+                SelveZa.log.Log.WriteLogs(e);
+            }
         }
 
         /// <summary>
@@ -270,10 +277,18 @@ namespace SelveZa.valdevel.task
                 i++;
                 List<TaskInfoTimeRun> rtasks = null;
                 rtasks = null;
-                using (OrmDao Dao = new OrmDao("VISDB"))
+                try
                 {
-                    // Only runs already due and belonging to this instance's Sids are picked up.
-                    rtasks=Dao.Fd<TaskInfoTimeRun>("*", "Status=1 and RunDateTime<? and Tid in(select tid from Sys_valdevel_taskinfo where sid in("+Sid+"))", DateTime.Now);
+                    using (OrmDao Dao = new OrmDao("VISDB"))
+                    {
+                        // Only runs already due and belonging to this instance's Sids are picked up.
+                        rtasks=Dao.Fd<TaskInfoTimeRun>("*", "Status=1 and RunDateTime<? and Tid in(select tid from Sys_valdevel_taskinfo where sid in("+Sid+"))", DateTime.Now);
+                    }
+                }
+                catch (Exception e)
+                {
+                    // A failed poll is logged; the next poll tries again.
+                    SelveZa.log.Log.WriteLogs(e);
                 }
                 if (rtasks != null && rtasks.Count > 0)
                 {
@@ -356,9 +371,16 @@ namespace SelveZa.valdevel.task
                             ta.ErrMsg = e.Message+" "+e.InnerException?.Message;
                             ta.WcDateTime = DateTime.Now;
                             ta.RunTime = (ta.WcDateTime - ta.SJRunDateTime).TotalSeconds;
-                            using (OrmDao Dao = new OrmDao("VISDB"))
+                            try
                             {
-                                Dao.Update(ta);
+                                using (OrmDao Dao = new OrmDao("VISDB"))
+                                {
+                                    Dao.Update(ta);
+                                }
+                            }
+                            catch (Exception e2)
+                            {
+                                SelveZa.log.Log.WriteLogs(e2);
                             }
                             Log(ta, "执行错误： " + ta.ToString() + e.Message + Environment.NewLine + e.StackTrace + Environment.NewLine + e.InnerException?.Message + Environment.NewLine + e.InnerException?.StackTrace);
                         }

@@ -81,34 +81,48 @@ namespace SelveZa.valdevel.task
                  {
                      try
                      {
-                         if (startSleepTime > 0)
+                         try
                          {
-                             Thread.Sleep(startSleepTime * index);
-                         }
-                         if (InitHandler != null)
-                         {
-                             InitHandler();
-                         }
-                         while (isRuning)
-                         {
-                             Sleep(sleepTime);
-                             if (handler != null)
+                             if (startSleepTime > 0)
                              {
-                                 handler();
+                                 Thread.Sleep(startSleepTime * index);
                              }
-                         }
-                         lock (locobj)
-                         {
-                             stopnum++;
-                             if (stopnum == threadNum)
+                             if (InitHandler != null)
                              {
-                                 if (StopHandler != null)
+                                 InitHandler();
+                             }
+                             while (isRuning)
+                             {
+                                 Sleep(sleepTime);
+                                 if (handler != null)
                                  {
-                                     StopHandler();
+                                     try
+                                     {
+                                         handler();
+                                     }
+                                     catch (Exception e)
+                                     {
+                                         if (MsgHandler != null) MsgHandler(e.Message + e.StackTrace); else SelveZa.log.Log.WriteLogs(e);
+                                     }
                                  }
                              }
                          }
-                         clearThreadBind();
+                         finally
+                         {
+                             // A worker that ended by an exception counts as stopped too.
+                             lock (locobj)
+                             {
+                                 stopnum++;
+                                 if (stopnum == threadNum)
+                                 {
+                                     if (StopHandler != null)
+                                     {
+                                         StopHandler();
+                                     }
+                                 }
+                             }
+                             clearThreadBind();
+                         }
                      }
                      catch (Exception e)
                      {
