@@ -309,7 +309,7 @@ namespace SelveZa.Tests
                 using (Process p = Process.Start(si)) Assert.True(p.WaitForExit(60000) && p.ExitCode == 0);
                 Assert.False(File.Exists(client + "/ut_app.zip"));
                 Assert.Equal("server=127.0.0.1", File.ReadAllText(app + "system.ini").Trim());
-                for (int i = 0; i < 100 && !File.Exists(client + "/started"); i++) Thread.Sleep(100);
+                for (int i = 0; i < 100 && !(File.Exists(client + "/started") && new FileInfo(client + "/started").Length > 0); i++) Thread.Sleep(100);
                 Assert.EndsWith(@"ut_app\run.exe", File.ReadAllText(client + "/started"));
 
                 // An archive that cannot be unpacked: the client learns of it and starts nothing.
