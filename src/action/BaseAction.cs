@@ -137,7 +137,7 @@ namespace SelveZa.action
             string pt = HttpContext.Current.Server.MapPath(path);
             // 只输出图片文件
             string ext = System.IO.Path.GetExtension(pt).ToLower();
-            if (ext != ".jpg" && ext != ".jpeg" && ext != ".png" && ext != ".gif" && ext != ".bmp") throw new Exception("不是图片文件【" + path + "】");
+            if (Array.IndexOf(YFileLocal.ImgType.Split(','), ext) < 0) throw new Exception("不是图片文件【" + path + "】");
             byte[] buff = YFileLocal.getByte(pt);
             HttpContext.Current.Response.ContentType = "image/jpeg";
             HttpContext.Current.Response.BinaryWrite(buff);

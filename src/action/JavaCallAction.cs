@@ -48,7 +48,7 @@ namespace SelveZa.action
             }
             if (!jurl.StartsWith("http:") && !jurl.StartsWith("https:"))
             {
-                jurl = "http://203.0.113.10:84/" + jurl;
+                jurl = jbase + jurl;
             }
             //只访问固定地址或{配置项}地址的主机
             if (new Uri(jurl).Host != new Uri(jbase).Host) throw new Exception("不允许访问的地址【" + jurl + "】");

@@ -17,7 +17,7 @@ namespace SelveZa.util
         {
         }
 
-        private static string ImgType = ".jpg,.jpeg,.png,.gif,.bmp";
+        internal static string ImgType = ".jpg,.jpeg,.png,.gif,.bmp";
         /// <summary>
         /// Load Data From File
         /// </summary>

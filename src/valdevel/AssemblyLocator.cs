@@ -325,7 +325,7 @@ namespace SelveZa.valdevel
                             var dbase = dtype.OType;
                             if (!String.IsNullOrEmpty(dp.BaseType)) dbase = dp.BaseType;
                             sj = dbase;
-                            if (new[] { dp.pcode, sj, dp.ValidType }.Any(n => !String.IsNullOrEmpty(n) && !System.CodeDom.Compiler.CodeGenerator.IsValidLanguageIndependentIdentifier(n))) throw new Exception("无效的字段配置：" + dp.pcode);
+                            ValdevelManager.CheckIdentifiers(dp.pcode, sj, dp.ValidType);
                             sb.Append("[OField(");
                             sb.Append(ValdevelManager.GetPro("IsNull", dp.isNull)); //isNull
                             sb.Append("," + ValdevelManager.GetPro("IsKey", dp.IsKey)); //isKey

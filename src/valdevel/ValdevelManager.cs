@@ -80,8 +80,7 @@ namespace SelveZa.valdevel
             if (!string.IsNullOrEmpty(filed.BaseType))
                otype = filed.BaseType;
             type = otype;
-            if (new[] { filed.FCode, otype, filed.ValidType }.Any(n => !string.IsNullOrEmpty(n) && !System.CodeDom.Compiler.CodeGenerator.IsValidLanguageIndependentIdentifier(n)))
-                throw new Exception("无效的字段配置：" + filed.FCode);
+            CheckIdentifiers(filed.FCode, otype, filed.ValidType);
             ormStr.Append("[OField(");
             ormStr.Append(GetPro("IsNull", filed.isNull));
             ormStr.Append("," + GetPro("IsKey", filed.IsKey));
@@ -164,6 +163,16 @@ namespace SelveZa.valdevel
         public static string FToLower(string t)
         {
             return t.Substring(0, 1).ToUpper() + t.Substring(1);
+        }
+
+        /// <summary>
+        /// A field's code, type and ValidType go into the generated source as they are, so each one
+        /// that is given must be a plain identifier.
+        /// </summary>
+        public static void CheckIdentifiers(string code, string type, string validType)
+        {
+            if (new[] { code, type, validType }.Any(n => !string.IsNullOrEmpty(n) && !System.CodeDom.Compiler.CodeGenerator.IsValidLanguageIndependentIdentifier(n)))
+                throw new Exception("无效的字段配置：" + code);
         }
 
         /// <summary>
